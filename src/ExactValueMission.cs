@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ExactValueMission : BaseMission
+{
+    public override bool CompletionCheck()
+    {
+        return CurrentValue == Target;
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds the index label for this map-editor point.
+/// </summary>
+public class PointCollider : MonoBehaviour {
+	public PointCollider() {
+	}
+	
+	public PointIndexText PointIndex;
+	
+	public bool IsSortChanger;
+}
