@@ -30,4 +30,9 @@ public class Logo : RGMonoBehaviour
             
         iTween.ValueTo(this.gameObject, hash);
     }
+
+    private void OnColorUpdated(Color color)
+    {
+        sprite.color = color;
+    }
 }

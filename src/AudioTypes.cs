@@ -1,0 +1,15 @@
+public enum AudioTypes
+{
+    Popup,
+    Error,
+    UnlockCar,
+    RubyCollect,
+    Tick,
+    Tock,
+    HappySuccess,
+    Explosion,
+    LevelUp,
+    DailyClaim,
+    DailyCarUnlock,
+    VIPActivate
+}

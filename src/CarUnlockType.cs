@@ -1,0 +1,9 @@
+public enum CarUnlockType
+{
+    Default,
+    WithRubies,
+    VideoWatch,
+    DailyReward,
+    LikeSocial,
+    VIP
+}

@@ -1,0 +1,55 @@
+using System.Collections;
+using GarnoNo;
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// The end-of-round panel. GameManager.CompleteEndGame activates it and runs ShowEndRoutine: first
+/// the continue offer when there is one, then either the revived round or the score, best and
+/// tap-to-restart.
+/// </summary>
+public class EndGameScript : RGMonoBehaviour
+{
+    public ContinuePanel continuePanel;
+    public TapToRestart tapToRestart;
+    public GameObject scorePanel;
+    public TextMeshProUGUI scoreText;
+    public TextMeshProUGUI bestText;
+    public GameObject newBestMark;
+
+    public IEnumerator ShowEndRoutine(int score, int highScore, bool isNewHighscore, bool canContinue)
+    {
+        scorePanel.SetActive(false);
+
+        if (canContinue)
+        {
+            // Runs inside the caller's coroutine, so hiding this panel below does not stop it.
+            yield return continuePanel.BeginCountdown(0.25f, 0.1f);
+            yield return continuePanel.FadeOut();
+
+            if (continuePanel.willContinue)
+            {
+                gameObject.SetActive(false);
+                GameManager.Instance.ResumeGame();
+                yield break;
+            }
+        }
+
+        scoreText.text = score.ToString();
+        bestText.text = highScore.ToString();
+        newBestMark.SetActive(isNewHighscore);
+        scorePanel.SetActive(true);
+
+        GameManager.Instance.EndGame();
+        tapToRestart.CommentThrow();
+
+        // The frame that showed the panel does not count; the next touch-down restarts.
+        do
+        {
+            yield return null;
+        }
+        while (!InputManager.ScreenTouchDown);
+
+        GameManager.RestartGame();
+    }
+}

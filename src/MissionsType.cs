@@ -1,0 +1,10 @@
+public enum MissionsType
+{
+    Score,
+    Crashes,
+    TotalPerfects,
+    ConsecInitialPerfects,
+    MaxConsecPerfectCount,
+    TimesEnteredFever,
+    ReachScoreWOPerfects
+}

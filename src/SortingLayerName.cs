@@ -1,0 +1,4 @@
+public static class SortingLayerName
+{
+    public const string OverRoad = "OverRoad";
+}

@@ -1,0 +1,6 @@
+public enum ThrowComment
+{
+    Good,
+    Great,
+    Perfect
+}
