@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using GarnoNo;
 using GarnoNo.Popup;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -27,7 +26,6 @@ namespace Example
 			Engine.Reset();
 			Engine.Echo = echo;
 			PlayerPrefs.Path = prefsPath;
-			UnityEngine.Random.InitState(1);
 			Data.Make();
 			SceneManager.Register("Loading", Scenes.Loading);
 			SceneManager.Register("GameScene", Scenes.GameScene);

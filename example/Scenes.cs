@@ -293,7 +293,7 @@ namespace Example
 				button.AddComponent<Animator>();
 				var reward = button.AddComponent<DailyRewardButton>();
 				Set(reward, "rewardDay", day);
-				// Only the fifth day can show a car instead of rubies.
+				// Only the fifth day has a car group (it may show a car instead of rubies); Fill must not make one for the others.
 				if (day < 5) Set(reward, "carGroup", button);
 				Fill(reward);
 				if (day < 5) Set(reward, "carGroup", null);
