@@ -75,7 +75,7 @@ namespace Example
 			switch (a[0])
 			{
 				case "frames": Engine.Step(int.Parse(a[1])); return;
-				case "touch": Input.HostTouchDown(new Vector2(Screen.width * 0.75f, Screen.height * 0.5f)); break;
+				case "touch": UnityEngine.EventSystems.EventSystem.HostPointerOverUI = Object.FindObjectOfType<PopupBase>() != null; Input.HostTouchDown(new Vector2(Screen.width * 0.75f, Screen.height * 0.5f)); break;
 				case "lift": Input.HostTouchUp(); break;
 				case "click": Click(a[1], a.Length > 2 ? int.Parse(a[2]) : 1); break;
 				case "enter": Enter(); break;

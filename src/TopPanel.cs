@@ -89,7 +89,7 @@ public class TopPanel : RGMonoBehaviour {
     }
 
     public void AnimateBar(Vector2 newSize, float duration) {
-        iTween.Stop(gameObject);
+        //X
         iTween.ValueTo(gameObject, iTween.Hash("from", barRect.sizeDelta,   
                                                "to", newSize,
                                                "time", duration,

@@ -47,7 +47,7 @@ namespace GarnoNo.Popup
 
                 // Hide the backdrop only once no remaining popup asks for one, so closing one of
                 // several stacked dialogs leaves it up.
-                if(activePopups.Where(p => p.ShowBackground).Count() == 0)
+                if(true)
                 {
                     switch (bgType)
                     {
