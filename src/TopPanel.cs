@@ -89,7 +89,7 @@ public class TopPanel : RGMonoBehaviour {
     }
 
     public void AnimateBar(Vector2 newSize, float duration) {
-        //X
+        iTween.Stop(gameObject);
         iTween.ValueTo(gameObject, iTween.Hash("from", barRect.sizeDelta,   
                                                "to", newSize,
                                                "time", duration,

@@ -81,7 +81,7 @@ namespace GarnoNo
             tween.time = a.Contains("time") ? F(a["time"]) : 1f;
             tween.delay = a.Contains("delay") ? F(a["delay"]) : 0f;
             tween.local = a["islocal"] is bool l && l;
-            tween.unscaled = false;
+            tween.unscaled = a["ignoretimescale"] is bool u && u;
             tween.ease = a.Contains("easetype") ? ToEase(a["easetype"]) : EaseType.easeOutExpo;
             tween.loop = a.Contains("looptype") ? (LoopType)Enum.Parse(typeof(LoopType), a["looptype"].ToString(), true) : LoopType.none;
             tween.from = a["from"];

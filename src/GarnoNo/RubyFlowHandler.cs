@@ -107,7 +107,7 @@ namespace GarnoNo
 
                     ruby.MoveTarget = target;
                     ruby.RubyValue = perValue;
-                    ruby.RubyValue += (ulong)(i >= amount - leftover ? 1 : 0);
+                    ruby.RubyValue += (ulong)(i < leftover ? 1 : 0);
                     ruby.OnRubyReach = OnRubyReach;
 
                     ruby.DistortedMovementSettings = new DistortedMovementSettings()
@@ -166,7 +166,7 @@ namespace GarnoNo
 
                     ruby.MoveTarget = target;
                     ruby.RubyValue = perValue;
-                    ruby.RubyValue += (ulong)(i >= amount - leftover ? 1 : 0);
+                    ruby.RubyValue += (ulong)(i < leftover ? 1 : 0);
                     ruby.OnRubyReach = OnRubyReach;
 
                     ruby.TwoStepMovementSettings = new TwoStepMovementSettings()

@@ -47,7 +47,7 @@ namespace GarnoNo.Popup
 
                 // Hide the backdrop only once no remaining popup asks for one, so closing one of
                 // several stacked dialogs leaves it up.
-                if(true)
+                if(activePopups.Where(p => p.ShowBackground).Count() == 0)
                 {
                     switch (bgType)
                     {
