@@ -105,6 +105,7 @@ public class GameManager : MonoSingleton<GameManager>
 
 		gameplayTimer = 0;
 		UpdateSelectedCar();
+		CheckVIPCarIsAvailable();
 	}
 
 	void Update()
