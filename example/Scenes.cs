@@ -209,7 +209,10 @@ namespace Example
 			panel.AddComponent<CanvasGroup>().alpha = 0;
 			end.continuePanel = panel.AddComponent<ContinuePanel>();
 			Button(panel, "ContinueButton", end.continuePanel.ContinueButtonPressed);
-			Set(end.continuePanel, "noThanksButton", Button(panel, "NoThanksButton", end.continuePanel.NoThanksButtonPressed));
+			// As the prefab holds it: not clickable until the countdown reveals it.
+			var noThanks = Button(panel, "NoThanksButton", end.continuePanel.NoThanksButtonPressed);
+			noThanks.interactable = false;
+			Set(end.continuePanel, "noThanksButton", noThanks);
 			Fill(end.continuePanel);
 			end.tapToRestart = Fill(Child<TapToRestart>(go, "TapToRestart"));
 			Get<TextMeshProUGUI>(end.tapToRestart, "restartText").gameObject.SetActive(false);

@@ -135,7 +135,7 @@ namespace UnityEngine
         public static void HostTouchDown(Vector2 position)
         {
             hostPosition = position;
-            if (!touching || released) pressed = true;
+            if (!touching || released || touch.phase == TouchPhase.Ended) pressed = true;
         }
 
         public static void HostTouchUp() => released = pressed || touching && touch.phase != TouchPhase.Ended;
