@@ -93,7 +93,7 @@ namespace Example
 		static void Click(string name, int n)
 		{
 			foreach (var button in Object.FindObjectsOfType<Button>())
-				if (button.name == name && button.gameObject.activeInHierarchy && button.interactable && --n == 0)
+				if ((button.name == name || button.name == name + "Button") && button.gameObject.activeInHierarchy && button.interactable && --n == 0)
 				{
 					button.onClick.Invoke();
 					return;
