@@ -1,50 +1,446 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Example;
+using GarnoNo;
+using TMPro;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
+	/// <summary>Jobs 3 to 8, the round: rope and drift, score and track, perfects and fever, level transitions, rubies, tutorial.</summary>
 	public class RoundTests : StandInTest
 	{
-		readonly ITestOutputHelper output;
-		public RoundTests(ITestOutputHelper o) { output = o; }
+		static void NoErrors()
+		{
+			Assert.DoesNotContain(Engine.Records, r => r.StartsWith("Error:"));
+		}
 
+		static void Run(params string[] lines)
+		{
+			foreach (var line in lines) Host.Run(line);
+		}
+
+		static void At(Vector3 p)
+		{
+			Host.Run(FormattableString.Invariant($"at {p.x} {p.y}"));
+		}
+
+		/// <summary>Boots the example and taps to start; a returning player has seen the tutorial.</summary>
 		static void Begin(bool tutorialShown = true)
 		{
 			Host.Boot(null);
 			CarUserDataManager.Instance.IsTutorialShown = tutorialShown;
-			Host.Run("touch"); Host.Run("lift"); Host.Run("frames 40");
+			Run("touch", "lift", "frames 40");
 		}
 
-		string Track()
+		/// <summary>Drives (enter) up to the next turn and onto it.</summary>
+		static RoadTurn EnterTurn()
 		{
-			return string.Join("\n", Host.Roads.Select((r, i) => i + " " + r.GetRoadType() + " pos " + r.transform.position + " rot " + r.transform.eulerAngles.z + " sc " + r.transform.localScale + " end " + r.GetEndPoint().position + " endrot " + r.GetEndPoint().eulerAngles.z + (r == RoadFactory.Instance.LastEnteredRoad ? " <car" : "") + (r == RoadFactory.Instance.GetActiveRoad() ? " <pin" : "")));
+			while (!(Host.NextRoad is RoadTurn)) Host.Run("enter");
+			Host.Run("enter");
+			return (RoadTurn)RoadFactory.Instance.LastEnteredRoad;
+		}
+
+		/// <summary>Holds on the turn just entered and lets go at the point given.</summary>
+		static void Release(Vector3 at)
+		{
+			Host.Run("touch");
+			At(at);
+			Run("lift", "frames 1");
+		}
+
+		static void Perfect() { var turn = EnterTurn(); Release(turn.GetPerfectPoint().position); }
+
+		static void Miss() { var turn = EnterTurn(); Release(turn.transform.position); }
+
+		static List<string> Haptics()
+		{
+			return Engine.Records.Where(r => r.StartsWith("Haptic:")).Select(r => r.Substring("Haptic: Trigger ".Length)).ToList();
+		}
+
+		static bool Near(Color a, Color b)
+		{
+			return Mathf.Abs(a.r - b.r) + Mathf.Abs(a.g - b.g) + Mathf.Abs(a.b - b.b) + Mathf.Abs(a.a - b.a) < 0.001f;
+		}
+
+		static bool Lit(Pin pin)
+		{
+			return pin.GetComponent<SpriteRenderer>().color == Color.white;
+		}
+
+		// Job 3
+		[Fact]
+		public void HoldingRopesTheCarToTheLitPinAndReleasingLightsTheNext()
+		{
+			Begin();
+			Assert.Null(RoadFactory.Instance.GetActivePin());
+			while (!(Host.NextRoad is RoadTurn)) Host.Run("enter");
+			var turn = (RoadTurn)Host.NextRoad;
+			Host.Run("frames 10");
+			Assert.Same(turn.Pin, RoadFactory.Instance.GetActivePin());
+			Assert.True(Lit(turn.Pin));
+
+			var car = Host.Car;
+			var rope = car.GetComponentInChildren<LineRenderer>();
+			var joint = turn.Pin.GetComponent<HingeJoint2D>();
+			var screech = Make.Get<AudioSource>(SoundManager.Instance, "tireSource");
+			Host.Run("enter");
+			float side = turn.transform.localScale.x < 0 ? 45 : -45;
+			At(turn.GetPivotPoint().position + Quaternion.Euler(0, 0, side) * (turn.transform.position - turn.GetPivotPoint().position));
+			Host.Run("touch");
+			Assert.True(rope.enabled);
+			Assert.Equal(turn.Pin.transform.position, rope.GetPosition(1));
+			Assert.Same(car.GetComponent<Rigidbody2D>(), joint.connectedBody);
+			Assert.Equal(2, car.GetComponentsInChildren<WheelTrail>().Length);
+			Assert.True(screech.isPlaying);
+
+			// Held past the turn up to the road before the next one, then let go.
+			Host.Run("enter");
+			while (!(Host.NextRoad is RoadTurn)) Host.Run("enter");
+			Run("lift", "frames 1");
+			Assert.False(rope.enabled);
+			Assert.Null(joint.connectedBody);
+			Assert.False(car.HasActiveRopeConnection);
+			Assert.Same(Host.NextRoad.Pin, RoadFactory.Instance.GetActivePin());
+			Run("frames 10");
+			Assert.True(Lit(Host.NextRoad.Pin));
+			Assert.False(Lit(turn.Pin));
+			Assert.False(screech.isPlaying);
+			NoErrors();
+		}
+
+		// Job 4
+		[Fact]
+		public void EnteringATurnSetsTheScoreToItsIndexAndTheTrackRecycles()
+		{
+			Begin();
+			var roads = Host.Roads;
+			int count = roads.Count, turns = 0, recycled = 0;
+			for (int k = 0; k < 12; k++)
+			{
+				var first = roads[0];
+				Host.Run("enter");
+				var road = RoadFactory.Instance.LastEnteredRoad;
+				if (road is RoadTurn)
+				{
+					Assert.Equal(++turns, road.GetComponentInChildren<PointIndexText>().Index);
+					Assert.Equal(turns, GameManager.Instance.Score);
+				}
+				Assert.Equal(count, roads.Count);
+				if (first == roads[0]) continue;
+				// The oldest went back to the pool, from which it may come straight back as the newest road.
+				recycled++;
+				Assert.True(first.transform.parent == ObjectPooler.Instance.transform || first == roads.Last());
+				Assert.Equal(roads[count - 1].transform.position, roads[count - 2].GetEndPoint().position);
+			}
+			Assert.True(turns >= 3 && recycled >= 5);
+			NoErrors();
+		}
+
+		// Job 5
+		[Fact]
+		public void ThreePerfectsInARowStartFeverAndAMissEndsIt()
+		{
+			Begin();
+			var game = GameManager.Instance;
+			var car = Host.Car;
+			var text = Object.FindObjectOfType<PerfectText>().GetComponent<TextMeshProUGUI>();
+			var carTrail = Make.Get<TrailRenderer>(car, "carTrail");
+			for (int streak = 1; streak <= 3; streak++)
+			{
+				Perfect();
+				Assert.Equal(streak, game.PerfectStreak);
+				Assert.Equal("perfect <size=80%>x<size=100%>" + streak, text.text);
+			}
+			Assert.Equal(new[] { "ImpactLight", "ImpactMedium", "Success" }, Haptics());
+			Assert.True(game.IsFeverMode);
+			Host.Run("frames 40");
+			Assert.Equal(Vector3.one, text.transform.localScale);
+			var level = RoadFactory.Instance.GetCurrentLevelColor();
+			Assert.Equal(1f, game.FeverDial);
+			Assert.True(Near(level, car.CurrentTrailColor));
+			Assert.True(Near(level, carTrail.startColor));
+			Assert.Equal(game.GameSettings.CarTrailMax, carTrail.time);
+			Assert.Same(Data.Cars[0].PerfectImage, car.GetComponent<SpriteRenderer>().sprite);
+			var road = Host.NextRoad;
+			Assert.True(road.transform.Find("Perfect").GetComponent<SpriteRenderer>().enabled);
+			Assert.False(road.transform.Find("Normal").GetComponent<SpriteRenderer>().enabled);
+
+			Miss();
+			Host.Run("frames 40");
+			Assert.Equal(0, game.PerfectStreak);
+			Assert.False(game.IsFeverMode);
+			Assert.Equal(0f, game.FeverDial);
+			Assert.Same(Data.Cars[0].Image, car.GetComponent<SpriteRenderer>().sprite);
+			Assert.False(road.transform.Find("Perfect").GetComponent<SpriteRenderer>().enabled);
+			Assert.True(road.transform.Find("Normal").GetComponent<SpriteRenderer>().enabled);
+			NoErrors();
+		}
+
+		/// <summary>Perfect only when let go near the perfect point (PerfectEndPointDistance) with the pivot distance within PerfectDistanceThreshold of the radius.</summary>
+		[Theory]
+		[InlineData(0.9f, 0f, 1f, true)]
+		[InlineData(0.9f, 0f, 0.5f, false)]
+		[InlineData(0f, 10f, 1f, true)]
+		[InlineData(0f, 20f, 1f, false)]
+		public void PerfectZoneIsNearThePerfectPointWithinTheRadiusThreshold(float outward, float degreesBack, float threshold, bool perfect)
+		{
+			Begin();
+			Data.Settings.PerfectDistanceThreshold = threshold;
+			var turn = EnterTurn();
+			var pivot = turn.GetPivotPoint().position;
+			var arm = Quaternion.Euler(0, 0, turn.transform.localScale.x < 0 ? -degreesBack : degreesBack) * (turn.GetPerfectPoint().position - pivot);
+			Release(pivot + arm + arm.normalized * outward);
+			Assert.Equal(perfect ? 1 : 0, GameManager.Instance.PerfectStreak);
 		}
 
 		[Fact]
-		public void Explore()
+		public void HapticsGrowWithTheStreakAndAMissStartsItOver()
 		{
 			Begin();
-			output.WriteLine(Track());
+			for (int i = 0; i < 4; i++) Perfect();
+			Assert.Equal(4, GameManager.Instance.PerfectStreak);
+			Miss();
+			Assert.Equal(0, GameManager.Instance.PerfectStreak);
+			Perfect();
+			Assert.Equal(new[] { "ImpactLight", "ImpactMedium", "Success", "ImpactHeavy", "ImpactLight" }, Haptics());
+			Assert.Equal("perfect <size=80%>x<size=100%>1", Object.FindObjectOfType<PerfectText>().GetComponent<TextMeshProUGUI>().text);
+		}
+
+		/// <summary>The score's rise past 6 up to 65 makes the round harder: the car drives up to 1.4 times faster.</summary>
+		[Fact]
+		public void DifficultyFollowsTheScoreAndSpeedsTheCarUp()
+		{
+			Begin();
+			var game = GameManager.Instance;
+			var body = Host.Car.GetComponent<Rigidbody2D>();
+			EnterTurn();
+			Run("frames 150");
+			Assert.Equal(0f, game.GlobalDifficulty);
+			Assert.Equal(5f, body.velocity.magnitude, 0.01f);
+
+			while (!(Host.NextRoad is RoadTurn)) Host.Run("enter");
+			Host.NextRoad.SetPointIndex(36, Color.white);
+			EnterTurn();
+			Run("frames 150");
+			Assert.Equal(30f / 59f, game.GlobalDifficulty, 0.001f);
+			Assert.Equal(5f * Mathf.Lerp(1f, 1.4f, 30f / 59f), body.velocity.magnitude, 0.01f);
+		}
+
+		/// <summary>The active mission gets the round's events: perfect, perfect, miss, then three perfects.</summary>
+		[Theory]
+		[InlineData(MissionsType.Score, 6)]
+		[InlineData(MissionsType.TotalPerfects, 5)]
+		[InlineData(MissionsType.ConsecInitialPerfects, 2)]
+		[InlineData(MissionsType.MaxConsecPerfectCount, 3)]
+		[InlineData(MissionsType.TimesEnteredFever, 1)]
+		[InlineData(MissionsType.ReachScoreWOPerfects, 1)]
+		public void TheRoundSendsItsMissionEvents(MissionsType type, int value)
+		{
+			Begin();
+			var missions = MissionsManager.Instance.Missions.List;
+			var mission = missions.First(m => m.Type == type);
+			missions.Remove(mission);
+			missions.Insert(0, mission);
+			Perfect();
+			Perfect();
+			Miss();
+			Perfect();
+			Perfect();
+			Perfect();
+			Assert.Equal(value, mission.CurrentValue);
+			NoErrors();
+		}
+
+		/// <summary>Drives until the road just entered answers the check.</summary>
+		static RoadObject EnterUntil(Func<RoadObject, bool> check)
+		{
+			do Host.Run("enter"); while (!check(RoadFactory.Instance.LastEnteredRoad));
+			return RoadFactory.Instance.LastEnteredRoad;
+		}
+
+		// Job 6
+		[Fact]
+		public void PastTheNextLevelsPointsTheTrackChangesLevel()
+		{
+			Begin();
+			var factory = RoadFactory.Instance;
+			var camera = Camera.main;
+			var speed = Object.FindObjectOfType<SpeedParticle>().GetComponent<ParticleSystem>();
+			var comment = Make.Get<TextMeshProUGUI>(ThrowCommentHandler.Instance, "perfectText").gameObject;
+			while (!(Host.NextRoad != null && Host.NextRoad.IsLevelChangerBegin)) Host.Run("enter");
+			Assert.True(factory.PointCount > Data.Levels[1].PointToChange);
+			var begin = Host.NextRoad;
+			var transition = Host.Roads.Skip(Host.Roads.IndexOf(begin)).Take(8).Cast<RoadStraight>().ToList();
+			Assert.All(transition, road => Assert.True(road.HasForce && road.GetComponentsInChildren<RubyItem>().Length == 3));
+
 			Host.Run("enter");
-			var car = Host.Car;
-			var pin = RoadFactory.Instance.GetActivePin();
-			Host.Run("touch"); Host.Run("frames 2");
-			var line = car.GetComponentInChildren<LineRenderer>();
-			output.WriteLine("rope " + line.enabled + " joint " + Make.Get<HingeJoint2D>(pin, "pinJoint").connectedBody + " trails " + car.GetComponentsInChildren<WheelTrail>().Length);
+			Assert.True(speed.isPlaying);
+			Assert.Equal(begin.transform.position, speed.transform.position);
+			Assert.True(comment.activeSelf);
+			Assert.Equal("LevelUp", Make.Get<AudioSource>(SoundManager.Instance, "effectSource").clip.name);
+			Run("frames 70");
+			Assert.Equal(10.5f, camera.orthographicSize, 0.01f);
+
+			EnterUntil(road => road.IsLevelChangerMid);
+			Assert.False(speed.isPlaying);
+			Run("frames 70");
+			Assert.True(Near(new Color(0.035f, 0.082f, 0.035f), camera.backgroundColor));
+
+			EnterUntil(road => road.IsLevelChangerEnd);
+			Run("frames 70");
+			Assert.Equal(8.5f, camera.orthographicSize, 0.01f);
+			Assert.Equal(1, factory.currentRoadLevel);
+			NoErrors();
+		}
+
+		// Job 7
+		[Fact]
+		public void TheCarPicksUpRubiesIntoTheSavedCurrency()
+		{
+			Begin();
+			while (!(Host.NextRoad != null && Host.NextRoad.GetComponentInChildren<RubyItem>() != null)) Host.Run("enter");
+			var rubies = Host.NextRoad.GetComponentsInChildren<RubyItem>();
+			Assert.Equal(3, rubies.Length);
+			Assert.Equal(0, CarUserDataManager.Instance.Currency);
+
 			Host.Run("enter");
-			output.WriteLine(Host.Status());
-			Host.Run("enter");
-			output.WriteLine(Host.Status());
-			Host.Run("lift");
-			output.WriteLine("rope " + line.enabled + " joint " + Make.Get<HingeJoint2D>(pin, "pinJoint").connectedBody);
-			output.WriteLine(Host.Status());
-			output.WriteLine(Track());
-			foreach (var r in Engine.Records.Where(r => !r.StartsWith("Log:"))) output.WriteLine(r);
+			Assert.Equal(3, CarUserDataManager.Instance.Currency);
+			Assert.Equal(3, PlayerPrefs.GetInt("CurrencyKey", 0));
+			Assert.All(rubies, ruby => Assert.False(ruby.gameObject.activeSelf));
+			Assert.All(rubies, ruby => Assert.Same(ObjectPooler.Instance.transform, ruby.transform.parent));
+			NoErrors();
+		}
+
+		/// <summary>Rubies left on a road (one behind the car) go back to the pool with it.</summary>
+		[Fact]
+		public void RubiesLeftOnARoadGoBackToThePoolWithIt()
+		{
+			Begin();
+			var road = Host.Roads[1];
+			road.ShowRubies(2);
+			var rubies = road.GetComponentsInChildren<RubyItem>();
+			while (Host.Roads.IndexOf(road) is 0 or 1) Host.Run("enter");
+			Assert.Equal(0, CarUserDataManager.Instance.Currency);
+			Assert.All(rubies, ruby => Assert.False(ruby.gameObject.activeSelf));
+			Assert.All(rubies, ruby => Assert.Same(ObjectPooler.Instance.transform, ruby.transform.parent));
+		}
+
+		// Job 8
+		[Fact]
+		public void NewPlayersFirstTurnTeachesTapHoldAndRelease()
+		{
+			Begin(tutorialShown: false);
+			var tutorial = GameManager.Instance.Tutorial;
+			var group = tutorial.GetComponent<CanvasGroup>();
+			Func<string, bool> shown = step => Make.Get<GameObject>(tutorial, step).activeSelf;
+			var turn = EnterTurn();
+			Assert.Equal(0.01f, Time.fixedDeltaTime, 0.0001f);
+			Run("frames 30");
+			Assert.Equal(0f, Time.timeScale);
+			Assert.True(shown("tapAndHold"));
+			Assert.Equal(1f, group.alpha);
+
+			Run("touch", "frames 20");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(0f, group.alpha);
+			Run("lift", "frames 20");
+			Assert.Equal(0f, Time.timeScale);
+			Assert.True(shown("hold"));
+			Run("touch", "frames 20");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.False(shown("hold"));
+
+			At(turn.GetEndPoint().position);
+			Run("frames 20");
+			Assert.Equal(0f, Time.timeScale);
+			Assert.True(shown("release"));
+			Assert.False(CarUserDataManager.Instance.IsTutorialShown);
+			Run("lift", "frames 40");
+			Assert.True(CarUserDataManager.Instance.IsTutorialShown);
+			Assert.Equal(1, PlayerPrefs.GetInt("TutorialShown", 0));
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(0.02f, Time.fixedDeltaTime, 0.0001f);
+			Assert.Equal(0f, group.alpha);
+			Assert.Equal(1, GameManager.Instance.PerfectStreak);
+			NoErrors();
+		}
+
+		[Fact]
+		public void PlayersWhoSawTheTutorialDriveTheTurnAtFullTime()
+		{
+			Begin();
+			EnterTurn();
+			Run("frames 30");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(0.02f, Time.fixedDeltaTime, 0.0001f);
+			Assert.Equal(0f, GameManager.Instance.Tutorial.GetComponent<CanvasGroup>().alpha);
+		}
+
+		/// <summary>
+		/// Every kind of road chains end to start and follows its own shape: a straight runs its length; a turn's entry and
+		/// end lie on its circle round the pin, run along it and turn the way its type says. From level 3 on, a scaler road
+		/// and 0.75-sized roads follow.
+		/// </summary>
+		[Fact]
+		public void EveryRoadChainsEndToStartAndLevelThreeScalesDown()
+		{
+			Begin();
+			UnityEngine.Random.InitState(2);
+			var seen = new HashSet<string>();
+			bool scaled = false;
+			RoadObject last = Host.Roads.Last();
+			for (int k = 0; k < 200; k++)
+			{
+				Host.Run("enter");
+				var roads = Host.Roads;
+				for (int i = roads.IndexOf(last) + 1; i < roads.Count; i++)
+				{
+					var road = last = roads[i];
+					float scale = road.transform.localScale.y;
+					seen.Add((road is RoadScaler ? "Scaler" : road.GetRoadType().ToString()) + (scale < 1 ? " small" : ""));
+					Assert.Equal(scaled ? 0.75f : 1f, scale);
+					scaled |= road is RoadScaler;
+					var before = roads[i - 1].GetEndPoint();
+					Assert.True((road.transform.position - before.position).magnitude < 0.01f);
+					Assert.Equal(0, Mathf.DeltaAngle(road.transform.eulerAngles.z, before.eulerAngles.z), 0.1f);
+					Shape(road, scale);
+				}
+			}
+			Assert.Subset(seen, new HashSet<string> { "LeftHalfTurn", "RightHalfTurn", "LeftFullTurn", "RightFullTurn", "BackTurn_right", "BackTurn_left small", "Scaler", "Straight small", "LeftHalfTurn small" });
+			Assert.Equal(3, RoadFactory.Instance.currentRoadLevel);
+			NoErrors();
+		}
+
+		static readonly Dictionary<RoadTypes, float> Turning = new Dictionary<RoadTypes, float>
+		{
+			{ RoadTypes.Straight, 0 }, { RoadTypes.LeftHalfTurn, 90 }, { RoadTypes.RightHalfTurn, -90 }, { RoadTypes.LeftFullTurn, 180 },
+			{ RoadTypes.RightFullTurn, 180 }, { RoadTypes.BackTurn_right, 90 }, { RoadTypes.BackTurn_left, -90 },
+		};
+
+		static void Shape(RoadObject road, float scale)
+		{
+			var start = road.transform;
+			var end = road.GetEndPoint();
+			Assert.Equal(0, Mathf.DeltaAngle(start.eulerAngles.z + Turning[road.GetRoadType()], end.eulerAngles.z), 0.1f);
+			if (road.Pin == null)
+			{
+				Assert.True((end.position - start.position - start.up * Prefabs.Straight * scale).magnitude < 0.01f);
+				return;
+			}
+			var pivot = road.GetPivotPoint().position;
+			bool back = road is RoadBackTurn;
+			var entry = back ? start.position + start.up * Prefabs.BackRun * scale : start.position;
+			float radius = (back ? Prefabs.BackRadius : Prefabs.Radius) * scale;
+			Assert.Equal(pivot, road.Pin.transform.position);
+			Assert.Equal(radius, (entry - pivot).magnitude, 0.01f);
+			Assert.Equal(radius, (end.position - pivot).magnitude, 0.01f);
+			Assert.Equal(0, Vector3.Dot(start.up, entry - pivot), 0.01f);
+			Assert.Equal(0, Vector3.Dot(end.up, end.position - pivot), 0.01f);
+			Assert.Equal(road.GetRoadType().ToString().ToLower().Contains("left"), Vector3.Cross(start.up, pivot - entry).z > 0);
 		}
 	}
 }
