@@ -14,7 +14,6 @@ namespace Game.Tests
 
 		public void Dispose() { File.Delete(prefs); }
 
-		static void NoErrors() { Assert.DoesNotContain(Engine.Records, r => r.StartsWith("Error:")); }
 
 		static DailyRewardsPopup Popup { get { return UnityEngine.Object.FindObjectOfType<DailyRewardsPopup>(); } }
 

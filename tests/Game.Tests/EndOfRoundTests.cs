@@ -15,10 +15,6 @@ namespace Game.Tests
 		static GameManager Game { get { return GameManager.Instance; } }
 		static EndGameScript EndPanel { get { return Object.FindObjectOfType<EndGameScript>(); } }
 
-		static void NoErrors()
-		{
-			Assert.DoesNotContain(Engine.Records, r => r.StartsWith("Error:"));
-		}
 
 		/// <summary>Boots a player who has seen the tutorial (it would stop time on the first turn) and starts the round.</summary>
 		static void BootAndStart(string prefs = null)

@@ -18,11 +18,6 @@ namespace Game.Tests
 	/// <summary>Job 17: the GarnoNo parts, each in a small scene built as a caller would build it.</summary>
 	public class GarnoNoPartsTests : StandInTest
 	{
-		static void NoErrors()
-		{
-			Assert.DoesNotContain(Engine.Records, r => r.StartsWith("Error:"));
-		}
-
 		static PopupManager Popups(PopupBackgroundType bg)
 		{
 			var manager = Make.Fill(Make.Child<PopupManager>(null, "PopupManager"));

@@ -1,5 +1,5 @@
 using System.Linq;
-using System.Reflection;
+using Example;
 using GarnoNo;
 using GarnoNo.Economy;
 using UnityEngine;
@@ -9,11 +9,6 @@ namespace Game.Tests
 {
 	public class GarnoNoRulesTests : StandInTest
 	{
-		static void SetField(object target, string name, object value)
-		{
-			target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-		}
-
 		static EconomyDetail Detail(float first, float other, params double[] values)
 		{
 			var d = ScriptableObject.CreateInstance<EconomyDetail>();
@@ -36,8 +31,8 @@ namespace Game.Tests
 		public void EconomyHelperPricesAndPowersPerLevelWithTheLevelFloor()
 		{
 			var helper = new GameObject("Economy").AddComponent<EconomyHelper>();
-			SetField(helper, "powerDetails", Detail(2f, 3f, 10, 1));
-			SetField(helper, "priceDetails", Detail(1.5f, 2f, 10, 100));
+			Make.Set(helper, "powerDetails", Detail(2f, 3f, 10, 1));
+			Make.Set(helper, "priceDetails", Detail(1.5f, 2f, 10, 100));
 
 			// Index 0 grows by FirstBaseValue, the others by BaseValue; level -1 is table level 0.
 			Assert.Equal(10UL, helper.GetPowerForLevel(0, -1));
@@ -53,8 +48,8 @@ namespace Game.Tests
 		public void UpgradeableItemLoadsIncreasesAndCompletes()
 		{
 			var helper = new GameObject("Economy").AddComponent<EconomyHelper>();
-			SetField(helper, "powerDetails", Detail(2f, 2f, 10));
-			SetField(helper, "priceDetails", Detail(2f, 2f, 100));
+			Make.Set(helper, "powerDetails", Detail(2f, 2f, 10));
+			Make.Set(helper, "priceDetails", Detail(2f, 2f, 100));
 			var setup = ScriptableObject.CreateInstance<UpgradeableItemSetup>();
 			setup.SaveKey = "engine";
 			setup.MaxLevel = 2;

@@ -10,11 +10,6 @@ namespace Game.Tests
 	/// <summary>Jobs 1 and 2: launch (new and returning player) and tap to start, through the example's scenes.</summary>
 	public class LaunchTests : StandInTest
 	{
-		static void NoErrors()
-		{
-			Assert.DoesNotContain(Engine.Records, r => r.StartsWith("Error:"));
-		}
-
 		[Fact]
 		public void NewPlayerLaunchLoadsGameSceneWithTheDefaultCar()
 		{

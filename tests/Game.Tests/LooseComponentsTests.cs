@@ -16,11 +16,6 @@ namespace Game.Tests
 	/// <summary>Job 18: the loose components, each used as a scene uses it.</summary>
 	public class LooseComponentsTests : StandInTest
 	{
-		static void NoErrors()
-		{
-			Assert.DoesNotContain(Engine.Records, r => r.StartsWith("Error:"));
-		}
-
 		static string Text(Component c, string field)
 		{
 			return Make.Get<TMP_Text>(c, field).text;

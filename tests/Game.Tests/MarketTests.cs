@@ -51,7 +51,6 @@ namespace Game.Tests
 
 		static bool Interactable(string menuButton) { return GameObject.Find(menuButton).GetComponent<Button>().interactable; }
 
-		static void NoErrors() { Assert.DoesNotContain(Engine.Records, r => r.StartsWith("Error:")); }
 
 		static string TempPrefs() { return Path.Combine(Path.GetTempPath(), "market-" + Guid.NewGuid().ToString("N") + ".prefs"); }
 

@@ -17,7 +17,6 @@ namespace Game.Tests
 
 		public void Dispose() { File.Delete(prefs); }
 
-		static void NoErrors() { Assert.DoesNotContain(Engine.Records, r => r.StartsWith("Error:")); }
 
 		/// <summary>Boots a returning player past the tutorial, daily and VIP popups, with the saved ints given ("key=value").</summary>
 		void Boot(params string[] saved)

@@ -13,11 +13,6 @@ namespace Game.Tests
 	/// <summary>Jobs 3 to 8, the round: rope and drift, score and track, perfects and fever, level transitions, rubies, tutorial.</summary>
 	public class RoundTests : StandInTest
 	{
-		static void NoErrors()
-		{
-			Assert.DoesNotContain(Engine.Records, r => r.StartsWith("Error:"));
-		}
-
 		static void Run(params string[] lines)
 		{
 			foreach (var line in lines) Host.Run(line);

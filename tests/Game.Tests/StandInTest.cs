@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -9,6 +10,12 @@ namespace Game.Tests
 		protected StandInTest()
 		{
 			Engine.Reset();
+		}
+
+		/// <summary>The engine records an exception in a message, coroutine or callback as an "Error:" line.</summary>
+		protected static void NoErrors()
+		{
+			Assert.DoesNotContain(Engine.Records, r => r.StartsWith("Error:"));
 		}
 	}
 }
