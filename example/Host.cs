@@ -93,9 +93,10 @@ namespace Example
 		static void Click(string name, int n)
 		{
 			foreach (var button in Object.FindObjectsOfType<Button>())
-				if ((button.name == name || button.name == name + "Button") && button.gameObject.activeInHierarchy && button.interactable && --n == 0)
+				if ((button.name == name || button.name == name + "Button") && button.gameObject.activeInHierarchy && --n == 0)
 				{
-					button.onClick.Invoke();
+					if (!button.IsInteractable()) Console.WriteLine("click: " + name + " is not interactable");
+					button.OnPointerClick(null);
 					return;
 				}
 			Console.WriteLine("click: no active button " + name);

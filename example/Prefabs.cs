@@ -80,21 +80,18 @@ namespace Example
 		/// <summary>Sets a (private) serialized field, as the Inspector would.</summary>
 		public static void Set(object target, string field, object value)
 		{
-			for (var t = target.GetType(); t != null; t = t.BaseType)
-			{
-				var f = t.GetField(field, Fields);
-				if (f != null) { f.SetValue(target, value); return; }
-			}
-			throw new ArgumentException(target.GetType().Name + " has no field " + field);
+			Field(target, field).SetValue(target, value);
 		}
 
 		public static T Get<T>(object target, string field)
 		{
+			return (T)Field(target, field).GetValue(target);
+		}
+
+		static FieldInfo Field(object target, string field)
+		{
 			for (var t = target.GetType(); t != null; t = t.BaseType)
-			{
-				var f = t.GetField(field, Fields);
-				if (f != null) return (T)f.GetValue(target);
-			}
+				if (t.GetField(field, Fields) is FieldInfo f) return f;
 			throw new ArgumentException(target.GetType().Name + " has no field " + field);
 		}
 	}

@@ -9,28 +9,23 @@ namespace TMPro
     public struct TMP_LinkInfo
     {
         private string id;
-        private string linkText;
 
-        public TMP_LinkInfo(string id, string linkText)
+        public TMP_LinkInfo(string id)
         {
             this.id = id;
-            this.linkText = linkText;
         }
 
         public string GetLinkID() { return id; }
-        public string GetLinkText() { return linkText; }
     }
 
     public class TMP_TextInfo
     {
         public TMP_LinkInfo[] linkInfo;
-        public int linkCount;
     }
 
     public class TMP_Text : MaskableGraphic
     {
         private static readonly Regex LinkTag = new Regex("<link=\"?([^\">]*)\"?>(.*?)</link>", RegexOptions.Singleline);
-        private static readonly Regex AnyTag = new Regex("<[^>]*>");
 
         public string text { get; set; } = "";
 
@@ -42,9 +37,9 @@ namespace TMPro
             get
             {
                 MatchCollection matches = LinkTag.Matches(text ?? "");
-                TMP_TextInfo info = new TMP_TextInfo { linkInfo = new TMP_LinkInfo[matches.Count], linkCount = matches.Count };
+                TMP_TextInfo info = new TMP_TextInfo { linkInfo = new TMP_LinkInfo[matches.Count] };
                 for (int i = 0; i < matches.Count; i++)
-                    info.linkInfo[i] = new TMP_LinkInfo(matches[i].Groups[1].Value, AnyTag.Replace(matches[i].Groups[2].Value, ""));
+                    info.linkInfo[i] = new TMP_LinkInfo(matches[i].Groups[1].Value);
                 return info;
             }
         }

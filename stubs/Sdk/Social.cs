@@ -33,7 +33,6 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         string userName { get; }
-        bool authenticated { get; }
         void Authenticate(Action<bool> callback);
     }
 
@@ -74,11 +73,9 @@ namespace UnityEngine.SocialPlatforms
             public LocalUser(Local platform) { this.platform = platform; }
 
             public string userName { get; private set; } = "";
-            public bool authenticated { get; private set; }
 
             public void Authenticate(Action<bool> callback)
             {
-                authenticated = true;
                 userName = "Local Player";
                 Engine.Record(platform.Sdk + ": Authenticate -> " + userName);
                 if (callback != null)

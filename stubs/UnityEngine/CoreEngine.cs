@@ -52,7 +52,6 @@ namespace UnityEngine
                 Time.unscaledDeltaTime = FrameTime;
                 Time.delta = FrameTime * Time.timeScale;
                 Time.time += Time.delta;
-                Time.unscaledTime += FrameTime;
                 Time.frameCount++;
                 SceneManager.Process();
                 for (int i = 0; i < components.Count; i++)
@@ -365,7 +364,6 @@ namespace UnityEngine.SceneManagement
     internal sealed class SceneData
     {
         public string name;
-        public bool loaded = true;
     }
 
     public struct Scene
@@ -374,12 +372,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { this.data = data; }
 
         public string name => data?.name;
-        public bool isLoaded => data != null && data.loaded;
-        public GameObject[] GetRootGameObjects()
-        {
-            var d = data;
-            return Engine.objects.Where(g => g.tf.p == null && d != null && g.Home == d).ToArray();
-        }
     }
 
     // Loads and unloads wait for the end of the frame (or the next frame's start when asked outside one).
@@ -393,7 +385,6 @@ namespace UnityEngine.SceneManagement
         public static void Register(string name, Action build) => builders[name] = build;
         public static int sceneCount => loaded.Count;
         public static Scene GetSceneAt(int index) => new Scene(loaded[index]);
-        public static Scene GetActiveScene() => new Scene(active);
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
 
         public static void LoadScene(string sceneName, LoadSceneMode mode)
@@ -419,7 +410,6 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single)
             {
                 Engine.DestroyRoots(g => true);
-                foreach (var s in loaded) s.loaded = false;
                 loaded.Clear();
             }
             var scene = new SceneData { name = name };
@@ -437,7 +427,6 @@ namespace UnityEngine.SceneManagement
             var scene = loaded.FirstOrDefault(s => s.name == name);
             if (scene == null) { Debug.LogError("Scene to unload is invalid: " + name); return; }
             Engine.DestroyRoots(g => g.Home == scene);
-            scene.loaded = false;
             loaded.Remove(scene);
             if (active == scene) active = loaded.FirstOrDefault();
         }

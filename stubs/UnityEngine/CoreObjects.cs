@@ -22,7 +22,6 @@ namespace UnityEngine
             set { if (this is Component c) c.gameObject.name = value; else objectName = value; }
         }
 
-        public int GetInstanceID() => id;
         public override bool Equals(object o) => o is Object b ? this == b : o == null && destroyed;
         public override int GetHashCode() => id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
@@ -68,7 +67,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool activeSelf => self;
         public bool activeInHierarchy => self && (tf.p == null || tf.p.gameObject.activeInHierarchy);
-        public Scene scene => new Scene(Home);
 
         // Assets and scenes are the root's.
         internal bool IsAsset => tf.root.gameObject.asset;
@@ -168,9 +166,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.owner == this && c.routine == routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
         public void Invoke(string methodName, float time) => Engine.invokes.Add((this, methodName, Time.time + time));
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.target == this);
     }
 
     public class ScriptableObject : Object

@@ -19,13 +19,12 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1;
 
         internal static void Reset()
         {
-            delta = unscaledDeltaTime = time = unscaledTime = 0;
+            delta = unscaledDeltaTime = time = 0;
             inFixed = false;
             frameCount = 0;
             fixedDeltaTime = 0.02f;
@@ -65,9 +64,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => Data[key] = value;
         public static void SetFloat(string key, float value) => Data[key] = value;
         public static void SetString(string key, string value) => Data[key] = value;
-        public static bool HasKey(string key) => Data.ContainsKey(key);
-        public static void DeleteKey(string key) => Data.Remove(key);
-        public static void DeleteAll() => Data.Clear();
 
         public static void Save()
         {
@@ -110,7 +106,7 @@ namespace UnityEngine
     // One finger (fingerId 0) from the host: Began on its first frame, then Stationary (Moved when the host
     // moves it with another HostTouchDown), Ended the frame after HostTouchUp, then gone. Phases advance at the
     // start of each Engine.Step. Mouse button 0 always mirrors that finger (simulateMouseWithTouches is only kept),
-    // and mousePosition follows it, or HostMousePosition. Keys and axes read as untouched.
+    // and mousePosition follows it. Keys and axes read as untouched.
     public static class Input
     {
         static bool pressed, released, touching;
@@ -121,16 +117,12 @@ namespace UnityEngine
         public static bool simulateMouseWithTouches { get; set; } = true;
         public static int touchCount => touching ? 1 : 0;
         public static Touch[] touches => touching ? new[] { touch } : new Touch[0];
-        public static Touch GetTouch(int index) => touch;
         public static Vector3 mousePosition => mouse;
         public static bool GetMouseButton(int button) => button == 0 && touching && touch.phase != TouchPhase.Ended;
         public static bool GetMouseButtonDown(int button) => button == 0 && touching && touch.phase == TouchPhase.Began;
-        public static bool GetMouseButtonUp(int button) => button == 0 && touching && touch.phase == TouchPhase.Ended;
         public static float GetAxis(string axisName) => 0;
         public static float GetAxisRaw(string axisName) => 0;
         public static bool GetKeyDown(KeyCode key) => false;
-
-        public static Vector3 HostMousePosition { set => mouse = value; }
 
         public static void HostTouchDown(Vector2 position)
         {
@@ -249,26 +241,13 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     [Serializable]
     public class UnityEvent
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { foreach (var c in calls.ToArray()) c(); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0>
-    {
-        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
     }
 }
 
@@ -281,7 +260,6 @@ namespace UnityEngine.EventSystems
     {
         public static bool HostPointerOverUI;
         public static EventSystem current => Object.FindObjectsOfType<EventSystem>().FirstOrDefault(e => e.on);
-        public bool IsPointerOverGameObject() => HostPointerOverUI;
         public bool IsPointerOverGameObject(int pointerId) => HostPointerOverUI;
     }
 
@@ -293,7 +271,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 position { get; set; }
     }
 
     public interface IEventSystemHandler { }

@@ -2,13 +2,12 @@
 // World values compose like the engine's: position = parent.TransformPoint(localPosition), rotation =
 // parent.rotation * localRotation, mirrored where the parent's scale mirrors (an odd count of negative axes:
 // a negative x scale flips a turn), lossyScale = parent.lossyScale * localScale.
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 lp, ls = Vector3.one;
         internal Quaternion lr = Quaternion.identity;
@@ -43,8 +42,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => p == null ? ls : Vector3.Scale(p.lossyScale, ls);
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 point)
         {
@@ -62,8 +59,6 @@ namespace UnityEngine
 
         public Transform parent { get => p; set => SetParent(value); }
         public Transform root => p == null ? this : p.root;
-        public int childCount => kids.Count;
-        public Transform GetChild(int index) => kids[index];
 
         public void SetParent(Transform parent) => SetParent(parent, true);
 
@@ -88,15 +83,6 @@ namespace UnityEngine
             Engine.RefreshTree(gameObject);
         }
 
-        public void SetSiblingIndex(int index)
-        {
-            if (p == null) return;
-            p.kids.Remove(this);
-            p.kids.Insert(Mathf.Clamp(index, 0, p.kids.Count), this);
-        }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
         // Local-space rotation by Euler angles.
         public void Rotate(Vector3 eulers) => lr = lr * Quaternion.Euler(eulers);
 
@@ -115,16 +101,12 @@ namespace UnityEngine
                 if ((t = t.kids.FirstOrDefault(k => k.gameObject.name == part)) == null) return null;
             return t;
         }
-
-        public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
     }
 
     // anchoredPosition is the local x, y; rect is centred on the pivot with sizeDelta as its size.
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition

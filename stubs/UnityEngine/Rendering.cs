@@ -33,8 +33,6 @@ namespace UnityEngine
     {
         private Vector3[] positions = new Vector3[2];
 
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
 
@@ -57,8 +55,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        private bool emissionEnabled = true;
-        private MinMaxCurve rateOverTime = 10f;
         private MinMaxCurve rateOverDistance = 0f;
 
         public EmissionModule emission { get { return new EmissionModule(this); } }
@@ -92,8 +88,6 @@ namespace UnityEngine
 
             internal EmissionModule(ParticleSystem system) { this.system = system; }
 
-            public bool enabled { get { return system.emissionEnabled; } set { system.emissionEnabled = value; } }
-            public MinMaxCurve rateOverTime { get { return system.rateOverTime; } set { system.rateOverTime = value; } }
             public MinMaxCurve rateOverDistance { get { return system.rateOverDistance; } set { system.rateOverDistance = value; } }
         }
     }
@@ -164,7 +158,6 @@ namespace UnityEngine
     {
         public Color backgroundColor { get; set; } = Color.black;
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
         public float depth { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture { get; set; }
@@ -198,14 +191,6 @@ namespace UnityEngine
             Vector3 v = WorldToViewportPoint(position);
             return new Vector3(rect.x * Screen.width + v.x * PixelWidth, rect.y * Screen.height + v.y * PixelHeight, v.z);
         }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            float vx = (position.x - rect.x * Screen.width) / PixelWidth;
-            float vy = (position.y - rect.y * Screen.height) / PixelHeight;
-            Vector3 c = transform.position;
-            return new Vector3(c.x + (vx - 0.5f) * 2 * HalfWidth, c.y + (vy - 0.5f) * 2 * orthographicSize, c.z + position.z);
-        }
     }
 
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
@@ -231,16 +216,10 @@ namespace UnityEngine
     {
         public List<string> Triggers = new List<string>();
         private Dictionary<string, int> ints = new Dictionary<string, int>();
-        private Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        private Dictionary<string, float> floats = new Dictionary<string, float>();
 
         public void SetTrigger(string name) { Triggers.Add(name); }
         public void SetInteger(string name, int value) { ints[name] = value; }
         public int GetInteger(string name) { int v; ints.TryGetValue(name, out v); return v; }
-        public void SetBool(string name, bool value) { bools[name] = value; }
-        public bool GetBool(string name) { bool v; bools.TryGetValue(name, out v); return v; }
-        public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) { float v; floats.TryGetValue(name, out v); return v; }
     }
 
     /// <summary>Blank sound: the host makes one with new AudioClip { name = "..." }.</summary>
@@ -250,7 +229,6 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool isPlaying { get; private set; }
 
@@ -263,9 +241,6 @@ namespace UnityEngine
     {
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
-        public float mass { get; set; } = 1f;
-        public bool isKinematic { get; set; }
-        public bool simulated { get; set; } = true;
 
         public Vector2 position
         {
@@ -280,7 +255,7 @@ namespace UnityEngine
         }
 
         /// <summary>A force over one physics step.</summary>
-        public void AddForce(Vector2 force) { velocity += force * (Time.fixedDeltaTime / mass); }
+        public void AddForce(Vector2 force) { velocity += force * Time.fixedDeltaTime; }
     }
 
     public class Rigidbody : Component { }
@@ -288,18 +263,11 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger { get; set; }
-        public Vector2 offset { get; set; }
     }
 
-    public class BoxCollider2D : Collider2D
-    {
-        public Vector2 size { get; set; } = Vector2.one;
-    }
+    public class BoxCollider2D : Collider2D { }
 
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius { get; set; } = 0.5f;
-    }
+    public class CircleCollider2D : Collider2D { }
 
     public class Joint2D : Behaviour
     {

@@ -10,7 +10,6 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
 
         public void SetVerticesDirty() { }
@@ -94,7 +93,6 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public Graphic placeholder { get; set; }
-        public string text { get; set; } = "";
     }
 
     public enum CanvasUpdate { Prelayout, Layout, PostLayout, PreRender, LatePreRender }
