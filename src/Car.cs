@@ -110,12 +110,12 @@ public class Car : GarnoNo.RGMonoBehaviour
                 var diff = GarnoNo.Helper.AngleBetweenVector2(transform.position, pin.transform.position);
                 var currentFrameDirection = 180 * inverse + diff;
 
-                var roadRot = currentRoadTransform.localRotation.eulerAngles.z;
+                var roadRot = Mathf.Round(currentRoadTransform.localRotation.eulerAngles.z);
                 var dif = false;
 
                 if (currentRoadTransform.localScale.x < 0)
                 {
-                    if (currentRoadTransform.localRotation.eulerAngles.z > 180)
+                    if (roadRot > 180)
                     {
                         diff = System.Math.Abs(diff);
                     }
@@ -123,9 +123,9 @@ public class Car : GarnoNo.RGMonoBehaviour
                 }
                 else
                 {
-                    if (currentRoadTransform.localRotation.eulerAngles.z > 180)
+                    if (roadRot > 180)
                     {
-                        roadRot = currentRoadTransform.localRotation.eulerAngles.z - 360;
+                        roadRot = roadRot - 360;
                     }
                     dif = currentFrameDirection <= roadRot && currentFrameDirection >= roadRot - 180;
                 }

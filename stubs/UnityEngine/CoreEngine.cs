@@ -42,7 +42,7 @@ namespace UnityEngine
         }
 
         // A frame: touches advance, time, pending scene loads, Start, FixedUpdate per fixed step of scaled time, Update,
-        // coroutines, Invoke, LateUpdate, end-of-frame coroutines, deferred destroys, scene loads and unloads.
+        // coroutines, Invoke, LateUpdate, OnGUI, end-of-frame coroutines, deferred destroys, scene loads and unloads.
         public static void Step(int frames = 1)
         {
             for (int n = 0; n < frames; n++)
@@ -69,6 +69,7 @@ namespace UnityEngine
                 RunCoroutines(false);
                 RunInvokes();
                 Broadcast("LateUpdate");
+                Broadcast("OnGUI");
                 inEndOfFrame = true;
                 RunCoroutines(true);
                 inEndOfFrame = false;
@@ -108,6 +109,7 @@ namespace UnityEngine
             Application.targetFrameRate = -1;
             LayerMask.Reset();
             EventSystem.HostPointerOverUI = false;
+            GUI.HostPressedLabel = null;
             Random.InitState(0);
             Records.Clear();
             Echo = false;

@@ -1,5 +1,5 @@
 // Stands in for the Unity engine core's services: Time, PlayerPrefs, Input (touch and mouse fed by the host),
-// Screen, Application, Debug, LayerMask, GUI/GUILayout/Gizmos (inert), UnityEngine.Events and UnityEngine.EventSystems.
+// Screen, Application, Debug, LayerMask, GUI/GUILayout (host-pressed buttons), Gizmos (inert), UnityEngine.Events and UnityEngine.EventSystems.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,7 +17,9 @@ namespace UnityEngine
         // Inside FixedUpdate deltaTime is fixedDeltaTime, as in the engine.
         public static float deltaTime => inFixed ? fixedDeltaTime : delta;
         public static float unscaledDeltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        static float fixedStep = 0.02f;
+        // The engine takes no fixed step under 0.0001 s.
+        public static float fixedDeltaTime { get => fixedStep; set => fixedStep = Math.Max(0.0001f, value); }
         public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1;
@@ -216,15 +218,26 @@ namespace UnityEngine
         }
     }
 
+    // Immediate-mode GUI: nothing is drawn; a button answers true once for the label the host pressed.
     public static class GUI
     {
-        public static bool Button(Rect position, string text) => false;
+        /// <summary>Host setting: the label of the button the host pressed, null for none (reset with the engine).</summary>
+        public static string HostPressedLabel;
+
+        public static bool Button(Rect position, string text) => Pressed(text);
+
+        internal static bool Pressed(string text)
+        {
+            if (text != HostPressedLabel) return false;
+            HostPressedLabel = null;
+            return true;
+        }
     }
 
     public static class GUILayout
     {
         public static void Label(string text) { }
-        public static bool Button(string text) => false;
+        public static bool Button(string text) => GUI.Pressed(text);
         public static void BeginHorizontal() { }
         public static void EndHorizontal() { }
     }

@@ -309,8 +309,8 @@ namespace Game.Tests
 			var rotor = Make.Child(null, "Rotor").AddComponent<RotateSample>();
 			var speaker = Make.Child<AudioSource>(null, "Speaker");
 			speaker.gameObject.AddComponent<AudioTester>().RepeatRate = 0.5f;
-			var haptics = Make.Child<iOSHapticFeedbackExample>(null, "Haptics");
-			var info = Make.Child<SampleInfo>(null, "Info");
+			Make.Child<iOSHapticFeedbackExample>(null, "Haptics");
+			Make.Child<SampleInfo>(null, "Info");
 			Engine.Step(29);
 			Assert.False(speaker.isPlaying);
 			Engine.Step(37);
@@ -321,10 +321,12 @@ namespace Game.Tests
 			Engine.Step(60);
 			Assert.Equal(1f, mover.transform.position.x, 1);
 
-			// The stand-in's GUI buttons are never pressed, so the GUI samples draw and send nothing.
-			haptics.SendMessage("OnGUI");
-			info.SendMessage("OnGUI");
 			Assert.Empty(Engine.Records);
+			GUI.HostPressedLabel = "Trigger Success";
+			Engine.Step();
+			GUI.HostPressedLabel = "http://itween.pixelplacement.com";
+			Engine.Step();
+			Assert.Equal(new[] { "Haptic: Trigger Success", "OpenURL: http://itween.pixelplacement.com" }, Engine.Records);
 		}
 	}
 }

@@ -47,6 +47,13 @@ namespace Game.Tests
 			Run("lift", "frames 1");
 		}
 
+		/// <summary>The car is 45 degrees into the turn.</summary>
+		static void IntoTurn(RoadTurn turn)
+		{
+			float side = turn.transform.localScale.x < 0 ? 45 : -45;
+			At(turn.GetPivotPoint().position + Quaternion.Euler(0, 0, side) * (turn.transform.position - turn.GetPivotPoint().position));
+		}
+
 		static void Perfect() { var turn = EnterTurn(); Release(turn.GetPerfectPoint().position); }
 
 		static void Miss() { var turn = EnterTurn(); Release(turn.transform.position); }
@@ -83,8 +90,7 @@ namespace Game.Tests
 			var joint = turn.Pin.GetComponent<HingeJoint2D>();
 			var screech = Make.Get<AudioSource>(SoundManager.Instance, "tireSource");
 			Host.Run("enter");
-			float side = turn.transform.localScale.x < 0 ? 45 : -45;
-			At(turn.GetPivotPoint().position + Quaternion.Euler(0, 0, side) * (turn.transform.position - turn.GetPivotPoint().position));
+			IntoTurn(turn);
 			Host.Run("touch");
 			Assert.True(rope.enabled);
 			Assert.Equal(turn.Pin.transform.position, rope.GetPosition(1));
@@ -104,6 +110,25 @@ namespace Game.Tests
 			Assert.True(Lit(Host.NextRoad.Pin));
 			Assert.False(Lit(turn.Pin));
 			Assert.False(screech.isPlaying);
+			NoErrors();
+		}
+
+		/// <summary>A whole run of turns, past the first level transition: each turn's pin hooks the car as soon as it holds on it.</summary>
+		[Fact]
+		public void EveryTurnOfARunHooksItsPin()
+		{
+			Begin();
+			var body = Host.Car.GetComponent<Rigidbody2D>();
+			for (int k = 0; k < 40; k++)
+			{
+				var turn = EnterTurn();
+				IntoTurn(turn);
+				Run("touch", "frames 1");
+				Assert.Same(body, turn.Pin.GetComponent<HingeJoint2D>().connectedBody);
+				At(turn.GetPerfectPoint().position);
+				Run("lift", "frames 1");
+			}
+			Assert.True(RoadFactory.Instance.currentRoadLevel >= 1);
 			NoErrors();
 		}
 
@@ -362,6 +387,16 @@ namespace Game.Tests
 			Assert.Equal(0f, group.alpha);
 			Assert.Equal(1, GameManager.Instance.PerfectStreak);
 			NoErrors();
+		}
+
+		/// <summary>Each turn met without a hold halves the fixed step again; it stops at the engine's smallest step.</summary>
+		[Fact]
+		public void ANewPlayersTurnsWithoutAHoldKeepTheFixedStepAboveTheEnginesSmallest()
+		{
+			Begin(tutorialShown: false);
+			for (int k = 0; k < 12; k++) EnterTurn();
+			Run("frames 1");
+			Assert.Equal(0.0001f, Time.fixedDeltaTime, 0.00001f);
 		}
 
 		[Fact]
