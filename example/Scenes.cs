@@ -206,7 +206,9 @@ namespace Example
 			var go = Child(canvas, "EndPanel");
 			var end = go.AddComponent<EndGameScript>();
 			var panel = Child(go, "ContinuePanel");
-			panel.AddComponent<CanvasGroup>().alpha = 0;
+			var group = panel.AddComponent<CanvasGroup>();
+			group.alpha = 0;
+			group.blocksRaycasts = group.interactable = false;
 			end.continuePanel = panel.AddComponent<ContinuePanel>();
 			Button(panel, "ContinueButton", end.continuePanel.ContinueButtonPressed);
 			// As the prefab holds it: not clickable until the countdown reveals it.
@@ -303,7 +305,8 @@ namespace Example
 				days.Add(reward);
 			}
 			Set(popup, "buttons", days);
-			Set(popup, "claimButton", Button(go, "ClaimButton", popup.OKButtonPressed));
+			Set(popup, "rewardPanel", Child(go, "rewardPanel"));
+			Set(popup, "claimButton", Button(Get<GameObject>(popup, "rewardPanel"), "ClaimButton", popup.OKButtonPressed));
 			Fill(popup);
 			Get<GameObject>(popup, "carUnlockedPanel").SetActive(false);
 			return popup;

@@ -128,6 +128,7 @@ namespace Game.Tests
 			BootReturning(4, 1, Data.DailyRewardSeconds + 60);
 			var panel = Make.Get<GameObject>(Popup, "carUnlockedPanel");
 			Host.Run("click ClaimButton");
+			Host.Run("click ClaimButton");
 			Assert.True(panel.activeSelf);
 			Assert.Same(Data.DailyCarImages[1], Make.Get<UnityEngine.UI.Image>(Popup, "CarClaimImage").sprite);
 			Assert.Equal(2, DailyRewardsManager.Instance.ClaimedCars);

@@ -83,6 +83,8 @@ namespace Game.Tests
 			Assert.Equal("3", end.bestText.text);
 			Assert.True(end.newBestMark.activeSelf);
 			Assert.Equal(0f, end.continuePanel.GetComponent<CanvasGroup>().alpha);
+			Assert.Contains("not interactable", Host.Run("click Continue"));
+			Assert.DoesNotContain(Engine.Records, r => r.StartsWith("MoPub: rewarded video shown"));
 			Assert.True(Game.IsGameOver);
 			NoErrors();
 		}
@@ -233,10 +235,11 @@ namespace Game.Tests
 			return Host.Status().Contains("PopupVIP");
 		}
 
+		/// <summary>A new player's first start shows the consent dialog (and so no VIP popup); a returning player who answered it is not asked again.</summary>
 		[Theory]
-		[InlineData(null, 6)]
-		[InlineData("i\tIsNewUser\t1\n", 2)]
-		[InlineData("i\tIsNewUser\t1\ni\tIsVIPPopupShown\t0\n", 6)]
+		[InlineData(null, 7)]
+		[InlineData("i\tMoPubConsentAnswered\t1\ni\tIsNewUser\t1\n", 2)]
+		[InlineData("i\tMoPubConsentAnswered\t1\ni\tIsNewUser\t1\ni\tIsVIPPopupShown\t0\n", 6)]
 		public void VipPopupShowsAtItsCheckAndItsFlagsThenStop(string prefs, int check)
 		{
 			var path = Path.GetTempFileName();
@@ -257,6 +260,7 @@ namespace Game.Tests
 					Restart();
 					Assert.False(VipShown());
 				}
+				Assert.Equal(prefs == null ? 1 : 0, Engine.Records.Count(r => r == "MoPub: consent dialog shown"));
 				NoErrors();
 			}
 			finally
