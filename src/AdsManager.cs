@@ -47,11 +47,16 @@ public class AdsManager : MonoSingleton<AdsManager>
     }
 
     /// <summary>
-    /// No consent dialog is needed here, so the caller's other prompts may show.
+    /// Shows the ads SDK's consent dialog while it is needed; true when it shows, so the caller's other prompts wait.
     /// </summary>
     public bool CheckShowConsentDialog()
     {
-        return false;
+        if (!MoPub.ShouldShowConsentDialog)
+        {
+            return false;
+        }
+        MoPub.ShowConsentDialog();
+        return true;
     }
 
     public void StartNewGameplayTimer()

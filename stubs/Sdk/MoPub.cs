@@ -1,6 +1,7 @@
 // Stands in for the MoPub ads SDK: the MoPubManager static events and the MoPub calls AdsManager makes.
 // No network: a rewarded video is available once requested, and showing it raises ReceivedReward then
-// Closed (FailedToPlay when none was requested). Interstitial and banner calls are only recorded.
+// Closed (FailedToPlay when none was requested). Interstitial and banner calls are only recorded; the
+// consent dialog is shown until the player has answered it once.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -63,6 +64,21 @@ public static class MoPub
 
         Engine.Record("MoPub: rewarded video shown " + adUnitId);
         MoPubManager.RewardedVideoWatched(adUnitId);
+    }
+
+    // Consent is needed until the player has answered the dialog once; the answer is kept in PlayerPrefs.
+    private const string ConsentKey = "MoPubConsentAnswered";
+
+    public static bool ShouldShowConsentDialog
+    {
+        get { return PlayerPrefs.GetInt(ConsentKey, 0) == 0; }
+    }
+
+    // The player answers yes.
+    public static void ShowConsentDialog()
+    {
+        Engine.Record("MoPub: consent dialog shown");
+        PlayerPrefs.SetInt(ConsentKey, 1);
     }
 
     public static void ShowInterstitialAd(string adUnitId)
