@@ -91,11 +91,6 @@ public class MissionButton : PoolableObject
 
     public void ClaimButtonPressed()
     {
-        if (!CanClaim)
-        {
-            return;
-        }
-
         MissionInfo.ClaimReward();
         SoundManager.PlaySound(AudioTypes.HappySuccess);
         MonoSingleton<GameManager>.Instance.CurrencyPanel.AddValueWithAnimation(claimButton.transform, MissionInfo.Reward);
@@ -104,11 +99,6 @@ public class MissionButton : PoolableObject
 
     public void SkipButtonPressed()
     {
-        if (!CanSkip)
-        {
-            return;
-        }
-
         MissionInfo.SkipMission();
         if (!MissionInfo.IsSkipped)
         {

@@ -7,21 +7,17 @@ using UnityEngine;
 /// </summary>
 public class RubyItem : PoolableObject
 {
-    private bool isCollected;
-
     public override void Init()
     {
-        isCollected = false;
     }
 
     public override void CleanUp()
     {
-        isCollected = true;
     }
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        if (!isCollected && other.gameObject.CompareTag("Car"))
+        if (other.gameObject.CompareTag("Car"))
         {
             GameManager.Instance.IncreaseCurrency();
             Deactivate();

@@ -33,12 +33,6 @@ public class SoundManager : MonoSingleton<SoundManager>
 
     public static void PlaySound(AudioTypes type)
     {
-        // A scene without a sound manager plays nothing.
-        if (Instance == null)
-        {
-            return;
-        }
-
         SoundClip sound = Instance.Clips.Find(s => s.Type == type);
         if (sound != null)
         {
@@ -49,11 +43,6 @@ public class SoundManager : MonoSingleton<SoundManager>
 
     public static void PlayTireScreech(float fade)
     {
-        if (Instance == null)
-        {
-            return;
-        }
-
         Instance.tireSource.clip = Instance.TireScreechClip;
         if (!Instance.tireSource.isPlaying)
         {
@@ -65,11 +54,6 @@ public class SoundManager : MonoSingleton<SoundManager>
 
     public static void StopTireScreech(float fade)
     {
-        if (Instance == null)
-        {
-            return;
-        }
-
         Instance.FadeTire(0f, fade, true);
     }
 
