@@ -268,11 +268,9 @@ namespace GarnoNo
         }
 
         // Each family has an "in" curve; "out" and "in-out" are its mirror images.
-        // spring is not used by the scripts and eases out like back.
         private static float Ease(EaseType type, float t)
         {
             if (type == EaseType.linear) { return t; }
-            if (type == EaseType.spring) { type = EaseType.easeOutBack; }
             int i = (int)type;
             int family = i < 21 ? i / 3 : 7 + (i - 23) / 3;
             switch ((i < 21 ? i : i - 23) % 3)
@@ -283,7 +281,7 @@ namespace GarnoNo
             }
         }
 
-        // Families: quad, cubic, quart, quint, sine, expo, circ, bounce, back, elastic.
+        // Families: quad, cubic, quart, quint, sine, expo, circ, bounce (not used by the scripts), back, elastic.
         private static float In(int family, float t)
         {
             switch (family)
@@ -291,20 +289,10 @@ namespace GarnoNo
                 case 4: return 1f - Mathf.Cos(t * Mathf.PI / 2f);
                 case 5: return t <= 0f ? 0f : Mathf.Pow(2f, 10f * (t - 1f));
                 case 6: return 1f - Mathf.Sqrt(Mathf.Max(0f, 1f - t * t));
-                case 7: return 1f - BounceOut(1f - t);
                 case 8: return t * t * (2.70158f * t - 1.70158f);
                 case 9: return t <= 0f || t >= 1f ? t : -Mathf.Pow(2f, 10f * t - 10f) * Mathf.Sin((10f * t - 10.75f) * 2f * Mathf.PI / 3f);
                 default: return Mathf.Pow(t, family + 2);
             }
-        }
-
-        private static float BounceOut(float t)
-        {
-            if (t < 1f / 2.75f) { return 7.5625f * t * t; }
-            if (t < 2f / 2.75f) { t -= 1.5f / 2.75f; return 7.5625f * t * t + 0.75f; }
-            if (t < 2.5f / 2.75f) { t -= 2.25f / 2.75f; return 7.5625f * t * t + 0.9375f; }
-            t -= 2.625f / 2.75f;
-            return 7.5625f * t * t + 0.984375f;
         }
     }
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace GameAnalyticsSDK
 {
-    public enum GAProgressionStatus { Start, Complete, Fail }
+    public enum GAProgressionStatus { Start, Complete }
 
     public static class GameAnalytics
     {

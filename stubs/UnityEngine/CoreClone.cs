@@ -17,7 +17,7 @@ namespace UnityEngine
         static readonly Dictionary<Type, bool> plainCache = new Dictionary<Type, bool>();
 
         // A GameObject or component copies its whole GameObject tree; references into the tree point at the copies.
-        internal static Object Clone(Object original, Transform parent)
+        internal static Object Clone(Object original)
         {
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             if (!(original is GameObject) && !(original is Component))
@@ -38,8 +38,8 @@ namespace UnityEngine
                     if (c is Behaviour b) ((Behaviour)pair.Value).en = b.en;
                 }
             root.name = source.name + "(Clone)";
-            if (parent == null) { root.tf.lp = source.tf.position; root.tf.lr = source.tf.rotation; }
-            else { root.tf.p = parent; parent.kids.Add(root.tf); }
+            root.tf.lp = source.tf.position;
+            root.tf.lr = source.tf.rotation;
             Release();
             return (Object)map[original];
         }

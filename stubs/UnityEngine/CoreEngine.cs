@@ -22,7 +22,7 @@ namespace UnityEngine
         internal static readonly List<Component> components = new List<Component>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<(MonoBehaviour target, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
-        static readonly List<(Object obj, float time)> doomed = new List<(Object, float)>();
+        static readonly List<Object> doomed = new List<Object>();
         static readonly List<Component> held = new List<Component>();
         static int hold;
         static bool inStep, inEndOfFrame;
@@ -42,7 +42,7 @@ namespace UnityEngine
         }
 
         // A frame: touches advance, time, pending scene loads, Start, FixedUpdate per fixed step of scaled time, Update,
-        // coroutines, Invoke, LateUpdate, OnGUI, end-of-frame coroutines, deferred destroys, scene loads and unloads.
+        // coroutines, Invoke, OnGUI, end-of-frame coroutines, deferred destroys, scene loads and unloads.
         public static void Step(int frames = 1)
         {
             for (int n = 0; n < frames; n++)
@@ -68,7 +68,6 @@ namespace UnityEngine
                 Broadcast("Update");
                 RunCoroutines(false);
                 RunInvokes();
-                Broadcast("LateUpdate");
                 Broadcast("OnGUI");
                 inEndOfFrame = true;
                 RunCoroutines(true);
@@ -246,18 +245,18 @@ namespace UnityEngine
             }
         }
 
-        // Deferred to the end of the frame inside Step (or until t seconds of scaled time pass); at once otherwise.
-        internal static void Destroy(Object o, float t)
+        // Deferred to the end of the frame inside Step; at once otherwise.
+        internal static void Destroy(Object o)
         {
             if (o is null || o.destroyed) return;
-            if (inStep || t > 0) doomed.Add((o, Time.time + t));
+            if (inStep) doomed.Add(o);
             else DestroyNow(o);
         }
 
         static void RunDestroys()
         {
-            for (int i = 0; i < doomed.Count; i++)
-                if (doomed[i].time <= Time.time) { var o = doomed[i].obj; doomed.RemoveAt(i--); DestroyNow(o); }
+            for (int i = 0; i < doomed.Count; i++) DestroyNow(doomed[i]);
+            doomed.Clear();
         }
 
         internal static void DestroyNow(Object o)
@@ -280,7 +279,6 @@ namespace UnityEngine
         static void Goodbye(Component c)
         {
             if (c.on) { c.on = false; Send(c, "OnDisable"); }
-            if (c.awoken) Send(c, "OnDestroy");
             c.destroyed = true;
             if (c is MonoBehaviour m) { StopCoroutines(x => x.owner == m); invokes.RemoveAll(i => i.target == m); }
         }

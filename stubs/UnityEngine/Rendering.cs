@@ -33,9 +33,6 @@ namespace UnityEngine
     {
         private Vector3[] positions = new Vector3[2];
 
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-
         public int positionCount
         {
             get { return positions.Length; }
@@ -193,7 +190,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay }
 
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
@@ -241,12 +238,6 @@ namespace UnityEngine
     {
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
-
-        public Vector2 position
-        {
-            get { return transform.position; }
-            set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        }
 
         public float rotation
         {

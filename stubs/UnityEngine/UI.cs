@@ -95,7 +95,7 @@ namespace UnityEngine.UI
         public Graphic placeholder { get; set; }
     }
 
-    public enum CanvasUpdate { Prelayout, Layout, PostLayout, PreRender, LatePreRender }
+    public enum CanvasUpdate { LatePreRender }
 
     public class ScrollRect : UIBehaviour
     {
