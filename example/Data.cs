@@ -20,14 +20,9 @@ namespace Example
 		{
 			var s = Settings = ScriptableObject.CreateInstance<GameSettings>();
 			s.name = "GameSettings";
-			s.PerfectCamSizes = new[] { 8.5f, 9f, 9.5f };
-			s.CannotAffordColor = Color.gray;
-			s.CanAffordLightColor = Color.white;
-			s.CanAffordDarkColor = Color.yellow;
 			s.CarMarketAnimation = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
 			s.MaxCarAnimationHeight = 20;
 			s.TireTrailMin = new Color(1, 1, 1, 0.3f);
-			s.TireTrailMax = Color.white;
 			s.InactiveColor = Color.gray;
 			s.ActiveColor = Color.white;
 			s.CompletedColor = Color.green;

@@ -120,7 +120,6 @@ namespace Example
 				Item(Trail(), 4),
 				Item(FlowRuby(), 20),
 				Item(MissionRow(), 10),
-				Item(Drift(), 2),
 			};
 		}
 
@@ -226,14 +225,6 @@ namespace Example
 			Set(row, "claimButton", Button(go, "ClaimButton", row.ClaimButtonPressed));
 			Set(row, "skipButton", Button(go, "SkipButton", row.SkipButtonPressed));
 			return Fill(row);
-		}
-
-		static DriftingPoint Drift()
-		{
-			var go = Asset("DriftingPoint");
-			var point = go.AddComponent<DriftingPoint>();
-			Set(point, "text", go.AddComponent<TextMeshPro>());
-			return point;
 		}
 	}
 }
