@@ -140,7 +140,7 @@ namespace Example
 			Set(game, "endGamePanel", endPanel);
 			Set(game, "tutorial", tutorialScript);
 			Set(game, "perfectText", perfect);
-			Set(game, "continuePanel", endPanel.continuePanel);
+			Set(game, "continuePanel", Get<ContinuePanel>(endPanel, "continuePanel"));
 			Set(game, "resumeCountdownText", countdown);
 			Set(game, "startMenu", startMenu);
 			Set(game, "camera2DFollow", follow);
@@ -209,17 +209,19 @@ namespace Example
 			var group = panel.AddComponent<CanvasGroup>();
 			group.alpha = 0;
 			group.blocksRaycasts = group.interactable = false;
-			end.continuePanel = panel.AddComponent<ContinuePanel>();
-			Button(panel, "ContinueButton", end.continuePanel.ContinueButtonPressed);
+			var continuePanel = panel.AddComponent<ContinuePanel>();
+			Set(end, "continuePanel", continuePanel);
+			Button(panel, "ContinueButton", continuePanel.ContinueButtonPressed);
 			// As the prefab holds it: not clickable until the countdown reveals it.
-			var noThanks = Button(panel, "NoThanksButton", end.continuePanel.NoThanksButtonPressed);
+			var noThanks = Button(panel, "NoThanksButton", continuePanel.NoThanksButtonPressed);
 			noThanks.interactable = false;
-			Set(end.continuePanel, "noThanksButton", noThanks);
-			Fill(end.continuePanel);
-			end.tapToRestart = Fill(Child<TapToRestart>(go, "TapToRestart"));
-			Get<TextMeshProUGUI>(end.tapToRestart, "restartText").gameObject.SetActive(false);
+			Set(continuePanel, "noThanksButton", noThanks);
+			Fill(continuePanel);
+			var tapToRestart = Fill(Child<TapToRestart>(go, "TapToRestart"));
+			Set(end, "tapToRestart", tapToRestart);
+			Get<TextMeshProUGUI>(tapToRestart, "restartText").gameObject.SetActive(false);
 			Fill(end);
-			end.newBestMark.SetActive(false);
+			Get<GameObject>(end, "newBestMark").SetActive(false);
 			go.SetActive(false);
 			return end;
 		}

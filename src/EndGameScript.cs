@@ -10,12 +10,23 @@ using UnityEngine;
 /// </summary>
 public class EndGameScript : RGMonoBehaviour
 {
-    public ContinuePanel continuePanel;
-    public TapToRestart tapToRestart;
-    public GameObject scorePanel;
-    public TextMeshProUGUI scoreText;
-    public TextMeshProUGUI bestText;
-    public GameObject newBestMark;
+    [SerializeField]
+    private ContinuePanel continuePanel;
+
+    [SerializeField]
+    private TapToRestart tapToRestart;
+
+    [SerializeField]
+    private GameObject scorePanel;
+
+    [SerializeField]
+    private TextMeshProUGUI scoreText;
+
+    [SerializeField]
+    private TextMeshProUGUI bestText;
+
+    [SerializeField]
+    private GameObject newBestMark;
 
     public IEnumerator ShowEndRoutine(int score, int highScore, bool isNewHighscore, bool canContinue)
     {

@@ -25,12 +25,6 @@ namespace Game.Tests
 			Host.Boot(prefs);
 		}
 
-		static void Restart()
-		{
-			GameManager.RestartGame();
-			Engine.Step(3);
-		}
-
 		static string States()
 		{
 			return string.Join(" ", Popup.GetButtons().Select(b => ((DailyRewardState)b.GetComponent<Animator>().GetInteger("State")).ToString()));

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Example;
 using UnityEngine;
 using UnityEngine.UI;
@@ -78,11 +77,11 @@ namespace Game.Tests
 			Assert.Contains("GameAnalytics: NewProgressionEvent Complete game score 3", Engine.Records);
 			Assert.Contains("Haptic: Trigger Failure", Engine.Records);
 			var end = EndPanel;
-			Assert.True(end.scorePanel.activeSelf);
-			Assert.Equal("3", end.scoreText.text);
-			Assert.Equal("3", end.bestText.text);
-			Assert.True(end.newBestMark.activeSelf);
-			Assert.Equal(0f, end.continuePanel.GetComponent<CanvasGroup>().alpha);
+			Assert.True(Get<GameObject>(end, "scorePanel").activeSelf);
+			Assert.Equal("3", Get<TMPro.TextMeshProUGUI>(end, "scoreText").text);
+			Assert.Equal("3", Get<TMPro.TextMeshProUGUI>(end, "bestText").text);
+			Assert.True(Get<GameObject>(end, "newBestMark").activeSelf);
+			Assert.Equal(0f, Get<ContinuePanel>(end, "continuePanel").GetComponent<CanvasGroup>().alpha);
 			Assert.Contains("not interactable", Host.Run("click Continue"));
 			Assert.DoesNotContain(Engine.Records, r => r.StartsWith("MoPub: rewarded video shown"));
 			Assert.True(Game.IsGameOver);
@@ -96,15 +95,15 @@ namespace Game.Tests
 			CarUserDataManager.Instance.AddNewScore(3);
 
 			Crash(2);
-			Assert.False(EndPanel.newBestMark.activeSelf);
-			Assert.Equal("3", EndPanel.bestText.text);
+			Assert.False(Get<GameObject>(EndPanel, "newBestMark").activeSelf);
+			Assert.Equal("3", Get<TMPro.TextMeshProUGUI>(EndPanel, "bestText").text);
 			Assert.Equal(3f, PlayerPrefs.GetFloat("HighScore"));
 
 			TapToRestart();
 			StartRound();
 			Crash(3);
-			Assert.True(EndPanel.newBestMark.activeSelf);
-			Assert.Equal("3", EndPanel.bestText.text);
+			Assert.True(Get<GameObject>(EndPanel, "newBestMark").activeSelf);
+			Assert.Equal("3", Get<TMPro.TextMeshProUGUI>(EndPanel, "bestText").text);
 			NoErrors();
 		}
 
@@ -116,7 +115,7 @@ namespace Game.Tests
 
 			Crash(2);
 
-			Assert.True(EndPanel.scorePanel.activeSelf);
+			Assert.True(Get<GameObject>(EndPanel, "scorePanel").activeSelf);
 			Assert.DoesNotContain(Engine.Records, r => r.Contains("ReportScore"));
 		}
 
@@ -125,7 +124,7 @@ namespace Game.Tests
 		{
 			BootAndStart();
 			Crash(10);
-			var panel = EndPanel.continuePanel;
+			var panel = Get<ContinuePanel>(EndPanel, "continuePanel");
 			var ring = Get<Image>(panel, "countdownRing");
 			var noThanks = Get<Button>(panel, "noThanksButton");
 			var sounds = new HashSet<string>();
@@ -138,13 +137,13 @@ namespace Game.Tests
 				fill = ring.fillAmount;
 			}
 			Assert.Equal(1f, panel.GetComponent<CanvasGroup>().alpha);
-			Assert.False(EndPanel.scorePanel.activeSelf);
+			Assert.False(Get<GameObject>(EndPanel, "scorePanel").activeSelf);
 			Assert.Contains("Tick", sounds);
 			Assert.Contains("Tock", sounds);
 			Assert.Equal(0f, noThanks.targetGraphic.color.a);
 			Host.Run("click NoThanksButton");
 			Host.Run("frames 50");
-			Assert.False(EndPanel.scorePanel.activeSelf);
+			Assert.False(Get<GameObject>(EndPanel, "scorePanel").activeSelf);
 			Assert.Equal(1f, noThanks.targetGraphic.color.a);
 			Assert.True(noThanks.interactable);
 
@@ -183,8 +182,13 @@ namespace Game.Tests
 		{
 			BootAndStart();
 			var firstRoad = Host.Roads[0].transform.position;
-			// No rewarded video loaded: the ads stand-in's list is emptied.
-			if (way == "no ad") ((HashSet<string>)typeof(MoPub).GetField("loadedRewardedVideos", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			// No rewarded video loaded: the one loaded is watched while the ads manager, which would request the next, is off.
+			if (way == "no ad")
+			{
+				AdsManager.Instance.enabled = false;
+				AdsManager.Instance.ShowRewarded();
+				Assert.Contains("MoPub: rewarded video shown rewarded", Engine.Records);
+			}
 			Crash(10);
 			if (way == "no thanks")
 			{
@@ -204,8 +208,8 @@ namespace Game.Tests
 			Host.Run("frames 20");
 
 			var end = EndPanel;
-			Assert.True(end.scorePanel.activeSelf);
-			Assert.Equal("10", end.scoreText.text);
+			Assert.True(Get<GameObject>(end, "scorePanel").activeSelf);
+			Assert.Equal("10", Get<TMPro.TextMeshProUGUI>(end, "scoreText").text);
 			Assert.True(Game.IsGameOver);
 			Assert.Equal(1, Game.GameCount);
 			Assert.True(Data.Missions[0].IsCompleted);
@@ -222,12 +226,6 @@ namespace Game.Tests
 			Assert.False(Game.IsStarted || Game.IsFinished || Game.IsGameOver || Game.IsContinueUsed);
 			Assert.Null(EndPanel);
 			NoErrors();
-		}
-
-		static void Restart()
-		{
-			GameManager.RestartGame();
-			Engine.Step(2);
 		}
 
 		static bool VipShown()

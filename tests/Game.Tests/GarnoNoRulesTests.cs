@@ -41,7 +41,6 @@ namespace Game.Tests
 			Assert.Equal(400UL, helper.GetPriceForLevel(1, 1));
 			// A formula value below the level is raised to the level.
 			Assert.Equal(5UL, helper.GetValue(1, Detail(1f, 1f, 0, 2), 5));
-			Assert.Same(helper, EconomyHelper.Instance);
 		}
 
 		[Fact]

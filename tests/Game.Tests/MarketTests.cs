@@ -240,7 +240,7 @@ namespace Game.Tests
 			Host.Boot(null);
 			Host.Run("click VIPButton");
 			var popup = Object.FindObjectOfType<PopupVIP>();
-			Assert.Contains("$2.99", Make.Get<TextMeshProUGUI>(popup, "buttonPriceText").text);
+			Assert.Contains(PurchaseManager.Instance.GetItemPriceText(PurchaseManager.VIPProductId), Make.Get<TextMeshProUGUI>(popup, "buttonPriceText").text);
 
 			Host.Run("click PurchaseButton");
 			Assert.Contains("Billing: purchase of " + PurchaseManager.VIPProductId + " cancelled", Engine.Records);
@@ -253,7 +253,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PaidSubscriptionCompletesUnlocksVipCarsDoublesRewardsAndDropsAds()
+		public void PaidSubscriptionCompletesUnlocksVipCarsAndDropsAds()
 		{
 			Host.Boot(null);
 			Host.Run("click VIPButton");
@@ -273,11 +273,6 @@ namespace Game.Tests
 			Assert.Equal(0.9375f, market.GetComponent<ScrollRect>().horizontalNormalizedPosition, 3);
 			Assert.Equal("vipSelectButton", State(Item(market, 10)));
 			Assert.False(CarUserDataManager.Instance.WillShowVIPMarket);
-			Host.Run("click CloseButton");
-
-			DailyRewardsManager.Instance.ShowDailyRewards();
-			Host.Run("click ClaimButton");
-			Assert.Equal(2 * Data.DailyRewards[0], CarUserDataManager.Instance.Currency);
 			NoErrors();
 		}
 

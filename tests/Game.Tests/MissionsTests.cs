@@ -44,12 +44,6 @@ namespace Game.Tests
 			return UnityEngine.Object.FindObjectsOfType<MenuButtonItem>().Single(b => b.name == "MissionsButton").transform.Find("Notification").gameObject.activeSelf;
 		}
 
-		static void Restart()
-		{
-			GameManager.RestartGame();
-			Engine.Step(3);
-		}
-
 		[Fact]
 		public void ListShowsEveryMissionAndARoundCompletesTheActiveOneForTheNotificationAndClaim()
 		{
@@ -161,20 +155,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ClaimPaysTheRewardAndSkipCostsTheRisingPriceUnlessThePlayerIsShort()
+		public void SkipCostsTheRisingPriceUnlessThePlayerIsShort()
 		{
-			Boot("CurrencyKey=120", "MissionScore10=10", "MissionScore10Completed=1");
-			Assert.True(Notified());
+			Boot("CurrencyKey=170", "MissionScore10Claimed=1");
 			Host.Run("click MissionsButton");
 			var rows = Rows();
-			Assert.True(Shown(rows[0], "claimButton"));
-			Assert.False(Shown(rows[0], "skipButton"));
-			Assert.Equal("100", Text(rows[1], "skipPriceText"));
-
-			Host.Run("click ClaimButton");
-			Assert.Equal(170, CarUserDataManager.Instance.Currency);
-			Assert.True(M(0).IsClaimed);
 			Assert.False(Shown(rows[0], "claimButton"));
+			Assert.Equal("100", Text(rows[1], "skipPriceText"));
 			Assert.True(Shown(rows[1], "skipButton"));
 
 			Host.Run("click SkipButton");

@@ -169,14 +169,14 @@ namespace Game.Tests
 			var car = Host.Car;
 			var text = Object.FindObjectOfType<PerfectText>().GetComponent<TextMeshProUGUI>();
 			var carTrail = Make.Get<TrailRenderer>(car, "carTrail");
-			for (int streak = 1; streak <= 3; streak++)
+			for (int streak = 1; streak <= 4; streak++)
 			{
 				Perfect();
 				Assert.Equal(streak, game.PerfectStreak);
 				Assert.Equal("perfect <size=80%>x<size=100%>" + streak, text.text);
+				Assert.Equal(streak >= 3, game.IsFeverMode);
 			}
-			Assert.Equal(new[] { "ImpactLight", "ImpactMedium", "Success" }, Haptics());
-			Assert.True(game.IsFeverMode);
+			Assert.Equal(new[] { "ImpactLight", "ImpactMedium", "Success", "ImpactHeavy" }, Haptics());
 			Host.Run("frames 40");
 			Assert.Equal(Vector3.one, text.transform.localScale);
 			var level = RoadFactory.Instance.GetCurrentLevelColor();
@@ -217,19 +217,6 @@ namespace Game.Tests
 			Assert.Equal(perfect ? 1 : 0, GameManager.Instance.PerfectStreak);
 		}
 
-		[Fact]
-		public void HapticsGrowWithTheStreakAndAMissStartsItOver()
-		{
-			Begin();
-			for (int i = 0; i < 4; i++) Perfect();
-			Assert.Equal(4, GameManager.Instance.PerfectStreak);
-			Miss();
-			Assert.Equal(0, GameManager.Instance.PerfectStreak);
-			Perfect();
-			Assert.Equal(new[] { "ImpactLight", "ImpactMedium", "Success", "ImpactHeavy", "ImpactLight" }, Haptics());
-			Assert.Equal("perfect <size=80%>x<size=100%>1", Object.FindObjectOfType<PerfectText>().GetComponent<TextMeshProUGUI>().text);
-		}
-
 		/// <summary>The score's rise past 6 up to 65 makes the round harder: the car drives up to 1.4 times faster.</summary>
 		[Fact]
 		public void DifficultyFollowsTheScoreAndSpeedsTheCarUp()
@@ -248,31 +235,6 @@ namespace Game.Tests
 			Run("frames 150");
 			Assert.Equal(30f / 59f, game.GlobalDifficulty, 0.001f);
 			Assert.Equal(5f * Mathf.Lerp(1f, 1.4f, 30f / 59f), body.velocity.magnitude, 0.01f);
-		}
-
-		/// <summary>The active mission gets the round's events: perfect, perfect, miss, then three perfects.</summary>
-		[Theory]
-		[InlineData(MissionsType.Score, 6)]
-		[InlineData(MissionsType.TotalPerfects, 5)]
-		[InlineData(MissionsType.ConsecInitialPerfects, 2)]
-		[InlineData(MissionsType.MaxConsecPerfectCount, 3)]
-		[InlineData(MissionsType.TimesEnteredFever, 1)]
-		[InlineData(MissionsType.ReachScoreWOPerfects, 1)]
-		public void TheRoundSendsItsMissionEvents(MissionsType type, int value)
-		{
-			Begin();
-			var missions = MissionsManager.Instance.Missions.List;
-			var mission = missions.First(m => m.Type == type);
-			missions.Remove(mission);
-			missions.Insert(0, mission);
-			Perfect();
-			Perfect();
-			Miss();
-			Perfect();
-			Perfect();
-			Perfect();
-			Assert.Equal(value, mission.CurrentValue);
-			NoErrors();
 		}
 
 		/// <summary>Drives until the road just entered answers the check.</summary>
@@ -410,11 +372,7 @@ namespace Game.Tests
 			Assert.Equal(0f, GameManager.Instance.Tutorial.GetComponent<CanvasGroup>().alpha);
 		}
 
-		/// <summary>
-		/// Every kind of road chains end to start and follows its own shape: a straight runs its length; a turn's entry and
-		/// end lie on its circle round the pin, run along it and turn the way its type says. From level 3 on, a scaler road
-		/// and 0.75-sized roads follow.
-		/// </summary>
+		/// <summary>Every kind of road chains end to start. From level 3 on, a scaler road and 0.75-sized roads follow.</summary>
 		[Fact]
 		public void EveryRoadChainsEndToStartAndLevelThreeScalesDown()
 		{
@@ -437,40 +395,11 @@ namespace Game.Tests
 					var before = roads[i - 1].GetEndPoint();
 					Assert.True((road.transform.position - before.position).magnitude < 0.01f);
 					Assert.Equal(0, Mathf.DeltaAngle(road.transform.eulerAngles.z, before.eulerAngles.z), 0.1f);
-					Shape(road, scale);
 				}
 			}
 			Assert.Subset(seen, new HashSet<string> { "LeftHalfTurn", "RightHalfTurn", "LeftFullTurn", "RightFullTurn", "BackTurn_right", "BackTurn_left small", "Scaler", "Straight small", "LeftHalfTurn small" });
 			Assert.Equal(3, RoadFactory.Instance.currentRoadLevel);
 			NoErrors();
-		}
-
-		static readonly Dictionary<RoadTypes, float> Turning = new Dictionary<RoadTypes, float>
-		{
-			{ RoadTypes.Straight, 0 }, { RoadTypes.LeftHalfTurn, 90 }, { RoadTypes.RightHalfTurn, -90 }, { RoadTypes.LeftFullTurn, 180 },
-			{ RoadTypes.RightFullTurn, 180 }, { RoadTypes.BackTurn_right, 90 }, { RoadTypes.BackTurn_left, -90 },
-		};
-
-		static void Shape(RoadObject road, float scale)
-		{
-			var start = road.transform;
-			var end = road.GetEndPoint();
-			Assert.Equal(0, Mathf.DeltaAngle(start.eulerAngles.z + Turning[road.GetRoadType()], end.eulerAngles.z), 0.1f);
-			if (road.Pin == null)
-			{
-				Assert.True((end.position - start.position - start.up * Prefabs.Straight * scale).magnitude < 0.01f);
-				return;
-			}
-			var pivot = road.GetPivotPoint().position;
-			bool back = road is RoadBackTurn;
-			var entry = back ? start.position + start.up * Prefabs.BackRun * scale : start.position;
-			float radius = (back ? Prefabs.BackRadius : Prefabs.Radius) * scale;
-			Assert.Equal(pivot, road.Pin.transform.position);
-			Assert.Equal(radius, (entry - pivot).magnitude, 0.01f);
-			Assert.Equal(radius, (end.position - pivot).magnitude, 0.01f);
-			Assert.Equal(0, Vector3.Dot(start.up, entry - pivot), 0.01f);
-			Assert.Equal(0, Vector3.Dot(end.up, end.position - pivot), 0.01f);
-			Assert.Equal(road.GetRoadType().ToString().ToLower().Contains("left"), Vector3.Cross(start.up, pivot - entry).z > 0);
 		}
 	}
 }

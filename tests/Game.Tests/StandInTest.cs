@@ -12,6 +12,13 @@ namespace Game.Tests
 			Engine.Reset();
 		}
 
+		/// <summary>Restarts the game as the end of a round does and lets the new scene start.</summary>
+		protected static void Restart()
+		{
+			GameManager.RestartGame();
+			Engine.Step(3);
+		}
+
 		/// <summary>The engine records an exception in a message, coroutine or callback as an "Error:" line.</summary>
 		protected static void NoErrors()
 		{
