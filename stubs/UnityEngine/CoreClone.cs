@@ -35,28 +35,28 @@ namespace UnityEngine
                 if (pair.Key is Component c)
                 {
                     CopyFields(c, pair.Value, map);
-                    if (c is Behaviour b) ((Behaviour)pair.Value).en = b.en;
+                    if (c is Behaviour b) ((Behaviour)pair.Value)._enabled = b._enabled;
                 }
             root.name = source.name + "(Clone)";
-            root.tf.lp = source.tf.position;
-            root.tf.lr = source.tf.rotation;
+            root._transform._localPosition = source._transform.position;
+            root._transform._localRotation = source._transform.rotation;
             Release();
             return (Object)map[original];
         }
 
         static GameObject CopyTree(GameObject g, Dictionary<object, object> map)
         {
-            var copy = new GameObject(g.name, g.tf.GetType()) { tag = g.tag, layer = g.layer };
-            copy.self = g.self;
+            var copy = new GameObject(g.name, g._transform.GetType()) { tag = g.tag, layer = g.layer };
+            copy._activeSelf = g._activeSelf;
             map[g] = copy;
-            map[g.tf] = copy.tf;
-            copy.tf.lp = g.tf.lp; copy.tf.lr = g.tf.lr; copy.tf.ls = g.tf.ls;
+            map[g._transform] = copy._transform;
+            copy._transform._localPosition = g._transform._localPosition; copy._transform._localRotation = g._transform._localRotation; copy._transform._localScale = g._transform._localScale;
             foreach (var c in g.components.Skip(1)) map[c] = Create(copy, c.GetType());
-            foreach (var k in g.tf.kids)
+            foreach (var k in g._transform.children)
             {
                 var kc = CopyTree(k.gameObject, map);
-                kc.tf.p = copy.tf;
-                copy.tf.kids.Add(kc.tf);
+                kc._transform._parent = copy._transform;
+                copy._transform.children.Add(kc._transform);
             }
             return copy;
         }

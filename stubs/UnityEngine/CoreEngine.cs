@@ -57,7 +57,7 @@ namespace UnityEngine
                 for (int i = 0; i < components.Count; i++)
                 {
                     var c = components[i];
-                    if (c.on && !c.started) { c.started = true; Send(c, "Start"); }
+                    if (c.enabledAndActive && !c.started) { c.started = true; Send(c, "Start"); }
                 }
                 for (fixedClock += Time.delta; Time.fixedDeltaTime > 0 && fixedClock >= Time.fixedDeltaTime - 1e-6f; fixedClock -= Time.fixedDeltaTime)
                 {
@@ -81,7 +81,7 @@ namespace UnityEngine
 
         public static void Quit()
         {
-            foreach (var c in components.ToArray()) if (c.on) Send(c, "OnApplicationQuit");
+            foreach (var c in components.ToArray()) if (c.enabledAndActive) Send(c, "OnApplicationQuit");
             PlayerPrefs.Save();
         }
 
@@ -89,7 +89,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var g in objects) g.destroyed = true;
-            foreach (var c in components) { c.destroyed = true; c.on = false; }
+            foreach (var c in components) { c.destroyed = true; c.enabledAndActive = false; }
             objects.Clear();
             components.Clear();
             coroutines.Clear();
@@ -120,7 +120,7 @@ namespace UnityEngine
             for (int i = 0; i < components.Count; i++)
             {
                 var c = components[i];
-                if (c.on && c.started) Send(c, message);
+                if (c.enabledAndActive && c.started) Send(c, message);
             }
         }
 
@@ -134,7 +134,7 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = g;
-            g.tf = g.tf ?? (Transform)c;
+            g._transform = g._transform ?? (Transform)c;
             g.components.Add(c);
             components.Add(c);
             if (hold > 0) { c.held = true; held.Add(c); }
@@ -149,16 +149,16 @@ namespace UnityEngine
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
                     if (t != null && g.GetComponent(t) == null) Add(g, t);
-            Component c = g.tf;
-            if (type == typeof(RectTransform) && !(g.tf is RectTransform))
+            Component c = g._transform;
+            if (type == typeof(RectTransform) && !(g._transform is RectTransform))
             {
-                var old = g.tf;
+                var old = g._transform;
                 var rt = (RectTransform)Create(g, type);
-                rt.lp = old.lp; rt.lr = old.lr; rt.ls = old.ls; rt.p = old.p; rt.kids = old.kids;
-                foreach (var k in rt.kids) k.p = rt;
-                if (old.p != null) old.p.kids[old.p.kids.IndexOf(old)] = rt;
+                rt._localPosition = old._localPosition; rt._localRotation = old._localRotation; rt._localScale = old._localScale; rt._parent = old._parent; rt.children = old.children;
+                foreach (var k in rt.children) k._parent = rt;
+                if (old._parent != null) old._parent.children[old._parent.children.IndexOf(old)] = rt;
                 g.components.Remove(rt);
-                g.components[0] = g.tf = rt;
+                g.components[0] = g._transform = rt;
                 old.destroyed = true;
                 components.Remove(old);
                 c = rt;
@@ -189,14 +189,14 @@ namespace UnityEngine
             if (c.held || c.destroyed) return;
             if (!c.awoken && c.gameObject.Live) { c.awoken = true; Send(c, "Awake"); }
             if (!c.gameObject.activeInHierarchy && c is MonoBehaviour m) StopCoroutines(x => x.owner == m);
-            bool on = !c.destroyed && c.gameObject.Live && (!(c is Behaviour b) || b.en);
-            if (on != c.on) { c.on = on; Send(c, on ? "OnEnable" : "OnDisable"); }
+            bool on = !c.destroyed && c.gameObject.Live && (!(c is Behaviour b) || b._enabled);
+            if (on != c.enabledAndActive) { c.enabledAndActive = on; Send(c, on ? "OnEnable" : "OnDisable"); }
         }
 
         internal static void RefreshTree(GameObject g)
         {
             foreach (var c in g.components.ToArray()) Refresh(c);
-            foreach (var k in g.tf.kids.ToArray()) RefreshTree(k.gameObject);
+            foreach (var k in g._transform.children.ToArray()) RefreshTree(k.gameObject);
         }
 
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
@@ -262,7 +262,7 @@ namespace UnityEngine
         internal static void DestroyNow(Object o)
         {
             if (o.destroyed || o is Transform) return;
-            if (o is GameObject g) { Kill(g); g.tf.p?.kids.Remove(g.tf); }
+            if (o is GameObject g) { Kill(g); g._transform._parent?.children.Remove(g._transform); }
             else if (o is Component c) { Goodbye(c); c.gameObject.components.Remove(c); }
             else o.destroyed = true;
             objects.RemoveAll(x => x.destroyed);
@@ -272,13 +272,13 @@ namespace UnityEngine
         static void Kill(GameObject g)
         {
             foreach (var c in g.components.ToArray()) Goodbye(c);
-            foreach (var k in g.tf.kids.ToArray()) Kill(k.gameObject);
+            foreach (var k in g._transform.children.ToArray()) Kill(k.gameObject);
             g.destroyed = true;
         }
 
         static void Goodbye(Component c)
         {
-            if (c.on) { c.on = false; Send(c, "OnDisable"); }
+            if (c.enabledAndActive) { c.enabledAndActive = false; Send(c, "OnDisable"); }
             c.destroyed = true;
             if (c is MonoBehaviour m) { StopCoroutines(x => x.owner == m); invokes.RemoveAll(i => i.target == m); }
         }
@@ -286,7 +286,7 @@ namespace UnityEngine
         internal static void DestroyRoots(Func<GameObject, bool> which)
         {
             foreach (var g in objects.ToArray())
-                if (!g.destroyed && g.tf.p == null && !g.asset && which(g)) DestroyNow(g);
+                if (!g.destroyed && g._transform._parent == null && !g.asset && which(g)) DestroyNow(g);
         }
 
         // Runs synchronously up to the first yield.

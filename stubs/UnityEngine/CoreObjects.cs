@@ -47,8 +47,8 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal Transform tf;
-        internal bool self = true, asset;
+        internal Transform _transform;
+        internal bool _activeSelf = true, asset;
         internal SceneData home;
 
         public GameObject(string name = "New Game Object") : this(name, typeof(Transform)) { }
@@ -60,21 +60,21 @@ namespace UnityEngine
             Engine.Create(this, transformType);
         }
 
-        public Transform transform => tf;
+        public Transform transform => _transform;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool activeSelf => self;
-        public bool activeInHierarchy => self && (tf.p == null || tf.p.gameObject.activeInHierarchy);
+        public bool activeSelf => _activeSelf;
+        public bool activeInHierarchy => _activeSelf && (_transform._parent == null || _transform._parent.gameObject.activeInHierarchy);
 
         // Assets and scenes are the root's.
-        internal bool IsAsset => tf.root.gameObject.asset;
-        internal SceneData Home => IsAsset ? null : tf.root.gameObject.home;
+        internal bool IsAsset => _transform.root.gameObject.asset;
+        internal SceneData Home => IsAsset ? null : _transform.root.gameObject.home;
         internal bool Live => activeInHierarchy && !IsAsset;
 
         public void SetActive(bool value)
         {
-            if (self == value) return;
-            self = value;
+            if (_activeSelf == value) return;
+            _activeSelf = value;
             Engine.RefreshTree(this);
         }
 
@@ -101,12 +101,12 @@ namespace UnityEngine
         {
             if (!all && !g.activeInHierarchy) return;
             list.AddRange(g.components.OfType<T>());
-            foreach (var k in g.tf.kids) Collect(k.gameObject, all, list);
+            foreach (var k in g._transform.children) Collect(k.gameObject, all, list);
         }
 
         public T GetComponentInParent<T>()
         {
-            for (var t = tf; t != null; t = t.p)
+            for (var t = _transform; t != null; t = t._parent)
                 if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent<T>() is T c) return c;
             return default;
         }
@@ -118,23 +118,23 @@ namespace UnityEngine
         public static GameObject Find(string name)
         {
             var parts = name.Split('/');
-            return Engine.objects.FirstOrDefault(g => !g.destroyed && g.Live && Matches(g.tf, parts, parts.Length - 1));
+            return Engine.objects.FirstOrDefault(g => !g.destroyed && g.Live && Matches(g._transform, parts, parts.Length - 1));
         }
 
         static bool Matches(Transform t, string[] parts, int i)
         {
             if (i < 0) return true;
             if (i == 0 && parts[0] == "") return t == null;
-            return t != null && t.gameObject.name == parts[i] && Matches(t.p, parts, i - 1);
+            return t != null && t.gameObject.name == parts[i] && Matches(t._parent, parts, i - 1);
         }
     }
 
     public class Component : Object
     {
-        internal bool awoken, started, on, held;
+        internal bool awoken, started, enabledAndActive, held;
 
         public GameObject gameObject { get; internal set; }
-        public Transform transform => gameObject.tf;
+        public Transform transform => gameObject._transform;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
@@ -147,15 +147,15 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        internal bool en = true;
+        internal bool _enabled = true;
 
         public bool enabled
         {
-            get => en;
-            set { if (en == value) return; en = value; Engine.Refresh(this); }
+            get => _enabled;
+            set { if (_enabled == value) return; _enabled = value; Engine.Refresh(this); }
         }
 
-        public bool isActiveAndEnabled => en && gameObject.activeInHierarchy;
+        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

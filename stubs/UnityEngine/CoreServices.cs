@@ -272,7 +272,7 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         public static bool HostPointerOverUI;
-        public static EventSystem current => Object.FindObjectsOfType<EventSystem>().FirstOrDefault(e => e.on);
+        public static EventSystem current => Object.FindObjectsOfType<EventSystem>().FirstOrDefault(e => e.enabledAndActive);
         public bool IsPointerOverGameObject(int pointerId) => HostPointerOverUI;
     }
 

@@ -9,82 +9,82 @@ namespace UnityEngine
 {
     public class Transform : Component
     {
-        internal Vector3 lp, ls = Vector3.one;
-        internal Quaternion lr = Quaternion.identity;
-        internal Transform p;
-        internal List<Transform> kids = new List<Transform>();
+        internal Vector3 _localPosition, _localScale = Vector3.one;
+        internal Quaternion _localRotation = Quaternion.identity;
+        internal Transform _parent;
+        internal List<Transform> children = new List<Transform>();
 
-        public Vector3 localPosition { get => lp; set => lp = value; }
-        public Quaternion localRotation { get => lr; set => lr = value; }
-        public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
+        public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
+        public Quaternion localRotation { get => _localRotation; set => _localRotation = value; }
+        public Vector3 localScale { get => _localScale; set => _localScale = value; }
+        public Vector3 localEulerAngles { get => _localRotation.eulerAngles; set => _localRotation = Quaternion.Euler(value); }
 
         public Vector3 position
         {
-            get => p == null ? lp : p.TransformPoint(lp);
-            set => lp = p == null ? value : p.InverseTransformPoint(value);
+            get => _parent == null ? _localPosition : _parent.TransformPoint(_localPosition);
+            set => _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value);
         }
 
         public Quaternion rotation
         {
-            get => p == null ? lr : p.rotation * p.Mirror(lr);
-            set => lr = p == null ? value : p.Mirror(Quaternion.Inverse(p.rotation) * value);
+            get => _parent == null ? _localRotation : _parent.rotation * _parent.Mirror(_localRotation);
+            set => _localRotation = _parent == null ? value : _parent.Mirror(Quaternion.Inverse(_parent.rotation) * value);
         }
 
         // A child's rotation seen through this transform's mirroring scale (its own inverse).
         Quaternion Mirror(Quaternion q)
         {
-            float sx = Mathf.Sign(ls.x), sy = Mathf.Sign(ls.y), sz = Mathf.Sign(ls.z);
+            float sx = Mathf.Sign(_localScale.x), sy = Mathf.Sign(_localScale.y), sz = Mathf.Sign(_localScale.z);
             if (sx * sy * sz > 0) return q;
             return new Quaternion(-q.x * sx, -q.y * sy, -q.z * sz, q.w);
         }
 
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 lossyScale => p == null ? ls : Vector3.Scale(p.lossyScale, ls);
+        public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
         public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 point)
         {
-            point = lp + lr * Vector3.Scale(ls, point);
-            return p == null ? point : p.TransformPoint(point);
+            point = _localPosition + _localRotation * Vector3.Scale(_localScale, point);
+            return _parent == null ? point : _parent.TransformPoint(point);
         }
 
         public Vector3 InverseTransformPoint(Vector3 point)
         {
-            if (p != null) point = p.InverseTransformPoint(point);
-            return Vector3.Scale(Inverse(ls), Quaternion.Inverse(lr) * (point - lp));
+            if (_parent != null) point = _parent.InverseTransformPoint(point);
+            return Vector3.Scale(Inverse(_localScale), Quaternion.Inverse(_localRotation) * (point - _localPosition));
         }
 
         static Vector3 Inverse(Vector3 s) => new Vector3(s.x == 0 ? 0 : 1 / s.x, s.y == 0 ? 0 : 1 / s.y, s.z == 0 ? 0 : 1 / s.z);
 
-        public Transform parent { get => p; set => SetParent(value); }
-        public Transform root => p == null ? this : p.root;
+        public Transform parent { get => _parent; set => SetParent(value); }
+        public Transform root => _parent == null ? this : _parent.root;
 
         public void SetParent(Transform parent) => SetParent(parent, true);
 
         // worldPositionStays keeps the world pose; otherwise the local values stay.
         public void SetParent(Transform parent, bool worldPositionStays)
         {
-            if (ReferenceEquals(parent, p)) return;
+            if (ReferenceEquals(parent, _parent)) return;
             Vector3 wp = position, ws = lossyScale;
             Quaternion wr = rotation;
             var home = gameObject.Home;
             bool asset = gameObject.IsAsset;
-            p?.kids.Remove(this);
-            p = parent;
-            parent?.kids.Add(this);
+            _parent?.children.Remove(this);
+            _parent = parent;
+            parent?.children.Add(this);
             if (parent == null) { gameObject.home = home; gameObject.asset = asset; }
             if (worldPositionStays)
             {
                 position = wp;
                 rotation = wr;
-                ls = parent == null ? ws : Vector3.Scale(ws, Inverse(parent.lossyScale));
+                _localScale = parent == null ? ws : Vector3.Scale(ws, Inverse(parent.lossyScale));
             }
             Engine.RefreshTree(gameObject);
         }
 
         // Local-space rotation by Euler angles.
-        public void Rotate(Vector3 eulers) => lr = lr * Quaternion.Euler(eulers);
+        public void Rotate(Vector3 eulers) => _localRotation = _localRotation * Quaternion.Euler(eulers);
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
@@ -98,7 +98,7 @@ namespace UnityEngine
         {
             Transform t = this;
             foreach (var part in n.Split('/'))
-                if ((t = t.kids.FirstOrDefault(k => k.gameObject.name == part)) == null) return null;
+                if ((t = t.children.FirstOrDefault(k => k.gameObject.name == part)) == null) return null;
             return t;
         }
     }

@@ -442,25 +442,25 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
-        Keyframe[] k = new Keyframe[0];
+        Keyframe[] _keys = new Keyframe[0];
 
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         public Keyframe[] keys
         {
-            get => (Keyframe[])k.Clone();
-            set { k = (Keyframe[])(value ?? new Keyframe[0]).Clone(); Array.Sort(k, (p, q) => p.time.CompareTo(q.time)); }
+            get => (Keyframe[])_keys.Clone();
+            set { _keys = (Keyframe[])(value ?? new Keyframe[0]).Clone(); Array.Sort(_keys, (p, q) => p.time.CompareTo(q.time)); }
         }
 
         public float Evaluate(float t)
         {
-            if (k.Length == 0) return 0;
-            if (t <= k[0].time) return k[0].value;
-            if (t >= k[k.Length - 1].time) return k[k.Length - 1].value;
+            if (_keys.Length == 0) return 0;
+            if (t <= _keys[0].time) return _keys[0].value;
+            if (t >= _keys[_keys.Length - 1].time) return _keys[_keys.Length - 1].value;
             int i = 1;
-            while (k[i].time < t) i++;
-            Keyframe a = k[i - 1], b = k[i];
+            while (_keys[i].time < t) i++;
+            Keyframe a = _keys[i - 1], b = _keys[i];
             float dt = b.time - a.time, s = (t - a.time) / dt, s2 = s * s, s3 = s2 * s;
             return (2 * s3 - 3 * s2 + 1) * a.value + (s3 - 2 * s2 + s) * dt * a.outTangent
                 + (-2 * s3 + 3 * s2) * b.value + (s3 - s2) * dt * b.inTangent;
@@ -470,5 +470,6 @@ namespace UnityEngine
         {
             float m = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0;
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, m), new Keyframe(timeEnd, valueEnd, m, 0));
-        }    }
+        }
+    }
 }
