@@ -307,8 +307,9 @@ namespace Example
 				days.Add(reward);
 			}
 			Set(popup, "buttons", days);
-			Set(popup, "rewardPanel", Child(go, "rewardPanel"));
-			Set(popup, "claimButton", Button(Get<GameObject>(popup, "rewardPanel"), "ClaimButton", popup.OKButtonPressed));
+			var rewardPanel = Child(go, "rewardPanel");
+			Set(popup, "rewardPanel", rewardPanel);
+			Set(popup, "claimButton", Button(rewardPanel, "ClaimButton", popup.OKButtonPressed));
 			Fill(popup);
 			Get<GameObject>(popup, "carUnlockedPanel").SetActive(false);
 			return popup;
