@@ -357,7 +357,7 @@ public class Car : GarnoNo.RGMonoBehaviour
                 steeringVector = (rotMatrix * Vector3.up);
             }
 
-            float distanceToGorilla = (pin.transform.position - transform.position).xy().magnitude;
+            float distanceToGorilla = pin != null ? (pin.transform.position - transform.position).xy().magnitude : 0;
             float distanceModifier = Mathf.InverseLerp(1.5f, 4.5f, distanceToGorilla);
             float resultSpeed = Mathf.Lerp(1f, 1.5f, distanceModifier);
 
@@ -474,6 +474,13 @@ public class Car : GarnoNo.RGMonoBehaviour
 
         while (true)
         {
+            // A crash ends the tutorial here, so time runs again on the end screen.
+            if (GarnoNo.MonoSingleton<GameManager>.Instance.IsFinished)
+            {
+                HideHoldTutorial();
+                isTutorialInProgress = false;
+                break;
+            }
             if (isTutorialReleaseTime)
             {
                 Time.timeScale = 0;

@@ -351,6 +351,19 @@ namespace Game.Tests
 			NoErrors();
 		}
 
+		/// <summary>A crash while the hold step shows ends the tutorial: time runs again with the finger up.</summary>
+		[Fact]
+		public void ACrashDuringTheTutorialsHoldLetsTimeRunAgain()
+		{
+			Begin(tutorialShown: false);
+			EnterTurn();
+			Run("frames 30", "touch", "frames 20", "wall", "lift", "frames 20");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(0.02f, Time.fixedDeltaTime, 0.0001f);
+			Assert.False(Make.Get<GameObject>(GameManager.Instance.Tutorial, "hold").activeSelf);
+			Assert.False(CarUserDataManager.Instance.IsTutorialShown);
+		}
+
 		/// <summary>Each turn met without a hold halves the fixed step again; it stops at the engine's smallest step.</summary>
 		[Fact]
 		public void ANewPlayersTurnsWithoutAHoldKeepTheFixedStepAboveTheEnginesSmallest()
