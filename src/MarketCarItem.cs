@@ -230,6 +230,8 @@ public class MarketCarItem : RGMonoBehaviour
     
     public void AddEventsHandler()
     {
+        if (isEventsAdded) { return; }
+
         isEventsAdded = true;
         MoPubManager.OnRewardedVideoFailedToPlayEvent += OnRewardedVideoFailedToPlayEvent;
         MoPubManager.OnRewardedVideoReceivedRewardEvent += OnRewardedVideoReceivedRewardEvent;

@@ -173,6 +173,8 @@ namespace Game.Tests
 			var market = OpenMarket();
 			var item = Item(market, 5);
 
+			// A tap whose ad has not closed yet keeps its handlers; the next tap adds none, so each ad counts once.
+			item.AddEventsHandler();
 			Press(item, "VideoButton");
 			Press(item, "VideoButton");
 			Assert.Equal(2, Engine.Records.Count(r => r == "MoPub: rewarded video shown rewarded"));
