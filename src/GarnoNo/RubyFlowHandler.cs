@@ -95,7 +95,7 @@ namespace GarnoNo
             {
                 Ruby ruby = ObjectPooler.Instance.GetPooledObject<Ruby>();
 
-                // With no free pooled gem, that gem and its share of the value are skipped and the
+                // With no free pooled gem, that gem is skipped, its share is reported at once and the
                 // delay does not advance.
                 if (ruby != null)
                 {
@@ -121,6 +121,10 @@ namespace GarnoNo
                     ruby.DistortedMovement();
 
                     delay += spawnDelay;
+                }
+                else if (OnRubyReach != null)
+                {
+                    OnRubyReach(perValue + (ulong)(i < leftover ? 1 : 0));
                 }
             }
         }
@@ -183,6 +187,10 @@ namespace GarnoNo
                     ruby.TwoStepMovement();
 
                     delay += spawnDelay;
+                }
+                else if (OnRubyReach != null)
+                {
+                    OnRubyReach(perValue + (ulong)(i < leftover ? 1 : 0));
                 }
             }
         }

@@ -176,6 +176,14 @@ namespace Game.Tests
 			Assert.All(pooler.PooledObjects, g => Assert.Same(pooler.transform, g.transform.parent));
 			Assert.All(pooler.PooledObjects, g => Assert.Equal(Vector3.one, g.transform.localScale));
 			NoErrors();
+
+			// Short of free gems (10 of 12 in flight), the skipped gems' shares are reported at once.
+			values.Clear();
+			flow.SpawnRubyFlowDistorted(1003, 10u, Vector2.zero, new Vector2(300, 400));
+			flow.SpawnRubyFlowTwoStep(30, 3u, Vector2.zero, new Vector2(-200, 100));
+			flow.SpawnRubyFlowDistorted(7, 2u, Vector2.zero, new Vector2(300, 400));
+			Engine.Step(240);
+			Assert.Equal(1040UL, values.Aggregate(0UL, (a, b) => a + b));
 		}
 
 		[Fact]
