@@ -59,6 +59,10 @@ public abstract class RoadObject : PoolableObject
     public override void CleanUp()
     {
         enterCollider.enabled = true;
+        foreach (GameObject wall in Walls)
+        {
+            wall.SetActive(false);
+        }
         this.gameObject.layer = LayerMask.NameToLayer("Road");
         ScaleNormal();
         if(activeRubies != null)

@@ -155,6 +155,8 @@ namespace Game.Tests
 				recycled++;
 				Assert.True(first.transform.parent == ObjectPooler.Instance.transform || first == roads.Last());
 				Assert.Equal(roads[count - 1].transform.position, roads[count - 2].GetEndPoint().position);
+				// A road comes out of the pool with its walls down, even one the car drove before.
+				Assert.All(Make.Get<List<GameObject>>(roads.Last(), "Walls"), w => Assert.False(w.activeSelf));
 			}
 			Assert.True(turns >= 3 && recycled >= 5);
 			NoErrors();
