@@ -42,6 +42,7 @@ public class ContinuePanel : RGMonoBehaviour
 
         countdownRing.fillAmount = 1;
         OnNoThanksFadeUpdate(0);
+        noThanksButton.transform.localScale = Vector3.one;
 
         float localDelay = delay;
 

@@ -171,6 +171,12 @@ namespace Game.Tests
 			Assert.False(Game.IsFinished);
 			Assert.Equal(0, Game.GameCount);
 			NoErrors();
+
+			// Offered again (the once-a-round flag cleared here), the panel shows no thanks at full size.
+			Game.IsContinueUsed = false;
+			Crash(Game.Score + 1);
+			Host.Run("frames 80");
+			Assert.Equal(Vector3.one, noThanks.transform.localScale);
 		}
 
 		[Theory]
