@@ -64,9 +64,9 @@ namespace GarnoNo
         }
 
         /// <summary>
-        /// Weighted pick that returns -1 for null or empty input. Weights 1,3 draw r from 0..4,
-        /// since the int Range max is exclusive. r 0–1 gives index 0 and 2–4 gives index 1, so the
-        /// chances are 2/5 and 3/5. All-zero weights give index 0.
+        /// Weighted pick that returns -1 for null or empty input. Weights 1,3 draw r from 1..4,
+        /// since the int Range max is exclusive. r 1 gives index 0 and 2–4 gives index 1, so the
+        /// chances are 1/4 and 3/4. A zero weight is never picked; all-zero weights give -1.
         /// </summary>
         public static int GetPriorityRandomIndex(params int[] args)
         {
@@ -76,7 +76,7 @@ namespace GarnoNo
             {
                 var sum = Sum(args);
                 var ratio = 0;
-                var r = UnityEngine.Random.Range(0, sum + 1);
+                var r = UnityEngine.Random.Range(1, sum + 1);
 
                 for (var i = 0; i < args.Length; i++)
                 {

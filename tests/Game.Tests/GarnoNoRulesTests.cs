@@ -92,11 +92,12 @@ namespace Game.Tests
 		{
 			Assert.Equal(-1, Helper.GetPriorityRandomIndex());
 			Assert.Equal(-1, Helper.GetPriorityRandomIndex(null));
-			Assert.Equal(0, Helper.GetPriorityRandomIndex(0, 0));
+			Assert.Equal(-1, Helper.GetPriorityRandomIndex(0, 0));
 			var picks = Enumerable.Range(0, 2000).Select(_ => Helper.GetPriorityRandomIndex(1, 3)).ToList();
 			Assert.All(picks, p => Assert.InRange(p, 0, 1));
-			Assert.InRange(picks.Count(p => p == 1), 1000, 1400);
-			// A zero weight past the first entry is never picked.
+			Assert.InRange(picks.Count(p => p == 1), 1350, 1650);
+			// A zero weight is never picked, first or later.
+			Assert.All(Enumerable.Range(0, 200), _ => Assert.Equal(1, Helper.GetPriorityRandomIndex(0, 1)));
 			Assert.All(Enumerable.Range(0, 200), _ => Assert.NotEqual("b", Helper.GetPriorityRandom(new[] { "a", "b", "c" }, s => s == "b" ? 0 : 2)));
 			Assert.Equal(0, Helper.Sum(null));
 		}
