@@ -206,12 +206,11 @@ namespace GarnoNo
         }
 
         /// <summary>
-        /// Scales a rate by the reference resolution: 1080x1920 with rate (0.25, -0.5) gives (270,
-        /// -960).
+        /// Scales a rate by the canvas size: 1080x1920 with rate (0.25, -0.5) gives (270, -960).
         /// </summary>
         public Vector2 RateToPosition(Vector2 rate)
         {
-            Vector2 vec = GetComponent<CanvasScaler>().referenceResolution;
+            Vector2 vec = GetComponent<RectTransform>().rect.size;
             vec.x = vec.x * rate.x;
             vec.y = vec.y * rate.y;
             return vec;

@@ -1,5 +1,5 @@
 // Stands in for Unity's UI package (UnityEngine.UI): graphics, selectables, buttons, scroll views, canvas scaler.
-// State only: there is no layout or drawing; properties keep what is set.
+// State only: there is no layout or drawing (the canvas scaler only sizes its canvas); properties keep what is set.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -106,9 +106,16 @@ namespace UnityEngine.UI
         public void Rebuild(CanvasUpdate executing) { }
     }
 
+    /// <summary>Each frame sizes its canvas as a screen-space canvas scaled with the screen size, matching width.</summary>
+    [RequireComponent(typeof(RectTransform))]
     public class CanvasScaler : UIBehaviour
     {
         public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
+
+        void Update()
+        {
+            GetComponent<RectTransform>().sizeDelta = new Vector2(referenceResolution.x, referenceResolution.x * Screen.height / Screen.width);
+        }
     }
 
     public static class LayoutRebuilder

@@ -184,6 +184,12 @@ namespace Game.Tests
 			flow.SpawnRubyFlowDistorted(7, 2u, Vector2.zero, new Vector2(300, 400));
 			Engine.Step(240);
 			Assert.Equal(1040UL, values.Aggregate(0UL, (a, b) => a + b));
+
+			// Gems are placed by the canvas's size: on a taller screen than the reference, the top edge is higher.
+			canvas.gameObject.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1080, 1920);
+			Screen.height = 2340;
+			Engine.Step();
+			Assert.Equal(new Vector2(270, 1170), flow.RateToPosition(new Vector2(0.25f, 0.5f)));
 		}
 
 		[Fact]
