@@ -279,6 +279,12 @@ namespace Game.Tests
 			Assert.All(cams, c => Assert.False(c.enabled || c.targetTexture != null));
 			go.SetActive(false);
 			Assert.All(cams, c => Assert.True(c.enabled));
+			// Shown again, the new shot replaces the old one, which is destroyed.
+			var first = image.texture;
+			go.SetActive(true);
+			Engine.Step(7);
+			Assert.NotSame(first, image.texture);
+			Assert.True(first == null);
 			NoErrors();
 		}
 

@@ -45,6 +45,10 @@ namespace GarnoNo.Popup
 			screenshot.ReadPixels(new Rect(0,0,width,height),0,0);
 			screenshot.Apply();
 
+			if (image.texture != null)
+			{
+				Destroy(image.texture);
+			}
 			image.texture = screenshot;
 			image.enabled = true;
 
