@@ -401,8 +401,8 @@ public class GameManager : MonoSingleton<GameManager>
 
 	private void FeverEnd()
 	{
-		// Stops the fever alpha tween before the dial moves back to 0.
-		iTween.StopByName(gameObject, "FeverAlpha");
+		// Stops the fever start tween before the dial moves back to 0.
+		iTween.StopByName(gameObject, "FeverStart");
 		IsFeverMode = false;
 		iTween.ValueTo(gameObject, iTween.Hash(
 			"name", "FeverEnd",

@@ -58,7 +58,7 @@ public class MenuButtons : RGMonoBehaviour
         
         currency.OnCurrencyUpdate += () =>
         {
-            if (CarUserDataManager.Instance.Currency >= 1000)
+            if (CarUserDataManager.Instance.Currency >= 1000 || CarUserDataManager.Instance.WillShowVIPMarket)
             {
                 leftButtons.ElementAt(0).ShowNotification();
             }

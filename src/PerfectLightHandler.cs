@@ -14,6 +14,7 @@ public class PerfectLightHandler : GarnoNo.RGMonoBehaviour {
 	public void Light() {
 		// Starts from the current colour, so a Light that cuts into a running Dim carries on
 		// smoothly.
+		GarnoNo.iTween.Stop( base.gameObject );
 		GarnoNo.iTween.ValueTo( base.gameObject, GarnoNo.iTween.Hash( new object[] {
 			"from",
 			this.image.color,
@@ -29,6 +30,7 @@ public class PerfectLightHandler : GarnoNo.RGMonoBehaviour {
 	}
 	
 	public void Dim() {
+		GarnoNo.iTween.Stop( base.gameObject );
 		GarnoNo.iTween.ValueTo( base.gameObject, GarnoNo.iTween.Hash( new object[] {
 			"from",
 			this.image.color,

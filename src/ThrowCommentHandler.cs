@@ -27,6 +27,9 @@ public class ThrowCommentHandler : MonoSingleton<ThrowCommentHandler> {
     }
 
     public void CommentThrow(ThrowComment comment, string text = "") {
+        goodText.gameObject.SetActive(false);
+        greatText.gameObject.SetActive(false);
+        perfectText.gameObject.SetActive(false);
         switch (comment) {
             case ThrowComment.Good:
                 goodText.gameObject.SetActive(true);

@@ -137,7 +137,7 @@ public class TopPanel : RGMonoBehaviour {
 
     public void UpdateHighscoreUI() {
         int highscore = (int)RGUserDataManager.Instance.HighScore;
-        float multi = Mathf.Min(highscore*1f / destinationPoint, 1f);
+        float multi = Mathf.Min((highscore - startPoint)*1f / (destinationPoint - startPoint), 1f);
         float x = barWidth * multi;
         highscoreBg.anchoredPosition = new Vector2(x - barWidth * .5f, highscoreBg.anchoredPosition.y);
         highscoreText.rectTransform.anchoredPosition = new Vector2(x - barWidth * .5f + 15, highscoreText.rectTransform.anchoredPosition.y);

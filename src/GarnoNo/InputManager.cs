@@ -219,14 +219,13 @@ namespace GarnoNo
                     if (screen > 0.5f)
                     {
                         RightSideTouchingReading = true;
-                        // Each later touch on the same side overwrites the down flag, so only the
-                        // last touch's Began phase counts there.
-                        RightSideTouchDownReading = t.phase == TouchPhase.Began;
+                        // Any touch beginning on a side sets that side's down flag.
+                        RightSideTouchDownReading |= t.phase == TouchPhase.Began;
                     }
                     else
                     {
                         LeftSideTouchingReading = true;
-                        LeftSideTouchDownReading = t.phase == TouchPhase.Began;
+                        LeftSideTouchDownReading |= t.phase == TouchPhase.Began;
                     }
                 }  
                  

@@ -51,7 +51,7 @@ namespace Game.Tests
 			Assert.Equal(Color.red, Make.Get<Image>(panel, "currentPointBgImage").color);
 
 			panel.UpdateHighscoreUI();
-			Assert.Equal(110f * 7 / 15 - 55f, Make.Get<RectTransform>(panel, "highscoreBg").anchoredPosition.x, 3);
+			Assert.Equal(110f * (7 - 5) / (15 - 5) - 55f, Make.Get<RectTransform>(panel, "highscoreBg").anchoredPosition.x, 3);
 			Assert.Equal("7", Text(panel, "highscoreText"));
 			NoErrors();
 		}
@@ -67,7 +67,7 @@ namespace Game.Tests
 			comments.CommentThrow(ThrowComment.Good, "Nice!");
 			comments.CommentThrow(ThrowComment.Perfect);
 			Assert.Equal("Nice!", texts[0].text);
-			Assert.True(texts[0].gameObject.activeSelf && texts[2].gameObject.activeSelf && !texts[1].gameObject.activeSelf);
+			Assert.True(!texts[0].gameObject.activeSelf && texts[2].gameObject.activeSelf && !texts[1].gameObject.activeSelf);
 			Engine.Step(60);
 			Assert.InRange(comments.transform.localPosition.x, -100f, 100f);
 			Assert.Equal(1f, comments.transform.localScale.y);
