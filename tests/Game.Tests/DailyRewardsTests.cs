@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Job 14: daily rewards, through the example's scenes.</summary>
+	/// <summary>Daily rewards, through the example's scenes.</summary>
 	public class DailyRewardsTests : StandInTest, IDisposable
 	{
 		readonly string prefs = Path.GetTempFileName();

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs 9, 10, 11 and 16: crash, end panel, continue with an ad, restart, prompts at scene start, leaderboard, gameplay time.</summary>
+	/// <summary>Crash, end panel, continue with an ad, restart, prompts at scene start, leaderboard, gameplay time.</summary>
 	public class EndOfRoundTests : StandInTest
 	{
 		static GameManager Game { get { return GameManager.Instance; } }

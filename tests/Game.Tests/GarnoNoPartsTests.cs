@@ -15,7 +15,7 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-	/// <summary>Job 17: the GarnoNo parts, each in a small scene built as a caller would build it.</summary>
+	/// <summary>The GarnoNo parts, each in a small scene built as a caller would build it.</summary>
 	public class GarnoNoPartsTests : StandInTest
 	{
 		static PopupManager Popups(PopupBackgroundType bg)

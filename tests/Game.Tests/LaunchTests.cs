@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs 1 and 2: launch (new and returning player) and tap to start, through the example's scenes.</summary>
+	/// <summary>Launch (new and returning player) and tap to start, through the example's scenes.</summary>
 	public class LaunchTests : StandInTest
 	{
 		[Fact]

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Job 18: the loose components, each used as a scene uses it.</summary>
+	/// <summary>The loose components, each used as a scene uses it.</summary>
 	public class LooseComponentsTests : StandInTest
 	{
 		static string Text(Component c, string field)

@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs 12 and 13: the car market, VIP subscription and remove ads, through the example's scenes.</summary>
+	/// <summary>The car market, VIP subscription and remove ads, through the example's scenes.</summary>
 	public class MarketTests : StandInTest
 	{
 		static readonly string[] StateFields = { "selectedIcon", "selectButton", "vipSelectButton", "buyButton", "videoButton", "dailyButton", "instagramButton", "vipButton" };

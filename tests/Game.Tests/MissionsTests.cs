@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Job 15: missions, through the example's scenes.</summary>
+	/// <summary>Missions, through the example's scenes.</summary>
 	public class MissionsTests : StandInTest, IDisposable
 	{
 		readonly string prefs = Path.GetTempFileName();

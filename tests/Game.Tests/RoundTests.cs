@@ -10,7 +10,7 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs 3 to 8, the round: rope and drift, score and track, perfects and fever, level transitions, rubies, tutorial.</summary>
+	/// <summary>The round: rope and drift, score and track, perfects and fever, level transitions, rubies, tutorial.</summary>
 	public class RoundTests : StandInTest
 	{
 		static void Run(params string[] lines)
@@ -73,7 +73,6 @@ namespace Game.Tests
 			return pin.GetComponent<SpriteRenderer>().color == Color.white;
 		}
 
-		// Job 3
 		[Fact]
 		public void HoldingRopesTheCarToTheLitPinAndReleasingLightsTheNext()
 		{
@@ -132,7 +131,6 @@ namespace Game.Tests
 			NoErrors();
 		}
 
-		// Job 4
 		[Fact]
 		public void EnteringATurnSetsTheScoreToItsIndexAndTheTrackRecycles()
 		{
@@ -162,7 +160,6 @@ namespace Game.Tests
 			NoErrors();
 		}
 
-		// Job 5
 		[Fact]
 		public void ThreePerfectsInARowStartFeverAndAMissEndsIt()
 		{
@@ -246,7 +243,6 @@ namespace Game.Tests
 			return RoadFactory.Instance.LastEnteredRoad;
 		}
 
-		// Job 6
 		[Fact]
 		public void PastTheNextLevelsPointsTheTrackChangesLevel()
 		{
@@ -281,7 +277,6 @@ namespace Game.Tests
 			NoErrors();
 		}
 
-		// Job 7
 		[Fact]
 		public void TheCarPicksUpRubiesIntoTheSavedCurrency()
 		{
@@ -313,7 +308,6 @@ namespace Game.Tests
 			Assert.All(rubies, ruby => Assert.Same(ObjectPooler.Instance.transform, ruby.transform.parent));
 		}
 
-		// Job 8
 		[Fact]
 		public void NewPlayersFirstTurnTeachesTapHoldAndRelease()
 		{
