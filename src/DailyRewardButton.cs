@@ -4,9 +4,6 @@ using UnityEngine.UI;
 using GarnoNo;
 
 public class DailyRewardButton : RGMonoBehaviour {
-	public DailyRewardButton() {
-	}
-	
 	public Transform RubyPos {
 		get {
 			return this.rubyIcon.transform;

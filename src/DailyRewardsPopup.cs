@@ -6,9 +6,6 @@ using GarnoNo;
 using GarnoNo.Popup;
 
 public class DailyRewardsPopup : PopupBase {
-	public DailyRewardsPopup() {
-	}
-	
 	/// <summary>
 	/// Staggered pop-in: buttons begin at 0.5 s, 0.1 s apart, and the claim button follows after an
 	/// extra 0.2 s. With 7 buttons the last appears at 1.1 s and claim at 1.4 s.

@@ -1,9 +1,6 @@
 using UnityEngine;
 
 public class LoadingIndicator : GarnoNo.RGMonoBehaviour {
-	public LoadingIndicator() {
-	}
-	
 	void Start() {
 	}
 	

@@ -16,10 +16,6 @@ public class OpenHyperlinks : MonoBehaviour, IPointerClickHandler
     private Canvas canvas;
     private Camera camera;
 
-    public OpenHyperlinks()
-    {
-    }
-
     void Start()
     {
         textMeshPro = gameObject.GetComponent<TextMeshProUGUI>();

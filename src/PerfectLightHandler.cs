@@ -3,9 +3,6 @@ using UnityEngine;
 public class PerfectLightHandler : GarnoNo.RGMonoBehaviour {
 	private Color initialColor;
 	
-	public PerfectLightHandler() {
-	}
-	
 	void Start() {
 		// Captured once so that Dim always returns to the colour the image had at start.
 		this.initialColor = this.image.color;

@@ -3,9 +3,6 @@ using TMPro;
 using GarnoNo;
 
 public class PerfectText : RGMonoBehaviour {
-	public PerfectText() {
-	}
-	
 	private TextMeshProUGUI text {
 		get {
 			return this._text ?? (this._text = base.GetComponent<TextMeshProUGUI>());

@@ -2,9 +2,6 @@ using UnityEngine;
 using GarnoNo;
 
 public class Pin : RGMonoBehaviour {
-	public Pin() {
-	}
-	
 	private void Start() {
 		// Pins start dimmed until Enable is called.
 		this.Disable();

@@ -4,9 +4,6 @@ using UnityEngine;
 /// Holds the index label for this map-editor point.
 /// </summary>
 public class PointCollider : MonoBehaviour {
-	public PointCollider() {
-	}
-	
 	public PointIndexText PointIndex;
 	
 	public bool IsSortChanger;

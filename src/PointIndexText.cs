@@ -4,9 +4,6 @@ using TMPro;
 using GarnoNo;
 
 public class PointIndexText : RGMonoBehaviour {
-	public PointIndexText() {
-	}
-	
 	public int Index {
 		get {
 			return this.index;
