@@ -74,16 +74,12 @@ public class RoadFactory : MonoSingleton<RoadFactory>
     #region Private Methods
     private void Awake()
     {
-        int r = this.roadLevels.List.Count;
-        Debug.Log(r.ToString());
+        Debug.Log(this.roadLevels.List.Count.ToString());
         foreach (RoadLevelDetails level in this.roadLevels.List)
         {
-            Color color = level.BackgroundColor;
-            Debug.Log(color.ToString ("F5"));
-            color = level.TextColor;
-            Debug.Log(color.ToString("F5"));
-            int num = level.PointToChange;
-            Debug.Log(num.ToString());
+            Debug.Log(level.BackgroundColor.ToString ("F5"));
+            Debug.Log(level.TextColor.ToString("F5"));
+            Debug.Log(level.PointToChange.ToString());
             
         }
 
@@ -98,16 +94,16 @@ public class RoadFactory : MonoSingleton<RoadFactory>
         
         for (int i = 0; i < this.roadLevels.List.Count; i++)
         {
-            int num = i;
+            int colorIndex = i;
             if (i >= gameColors.Length)
             {
-                num = gameColors.Length - 1;
+                colorIndex = gameColors.Length - 1;
             }
-            RoadLevelDetails t = roadLevels.List.ElementAt(i);
-            t.BackgroundColor = gameColors[num];
-            t.TextColor = gameColors[num];
+            RoadLevelDetails levelDetails = roadLevels.List.ElementAt(i);
+            levelDetails.BackgroundColor = gameColors[colorIndex];
+            levelDetails.TextColor = gameColors[colorIndex];
 
-            roadLevels.List[i] = t;
+            roadLevels.List[i] = levelDetails;
         }
         
         SetBackgroundColor();
@@ -133,8 +129,8 @@ public class RoadFactory : MonoSingleton<RoadFactory>
         this.SpawnWithType(RoadTypes.Straight);
         this.SpawnWithType(RoadTypes.Straight);
         this.SpawnWithType((UnityEngine.Random.Range(0, 2) == 1) ? RoadTypes.LeftHalfTurn : RoadTypes.RightHalfTurn);
-        int num = this.activeRoads.Count;
-        for (int i = 0; i < this.poolCount - num; i++)
+        int spawnedCount = this.activeRoads.Count;
+        for (int i = 0; i < this.poolCount - spawnedCount; i++)
         {
             this.PickARandomRoad();
         }
@@ -279,8 +275,7 @@ public class RoadFactory : MonoSingleton<RoadFactory>
                 }
             }
         }
-        int spawnedAfterTransitionEnd = this.spawnedAfterTransitionEnd;
-        if (spawnedAfterTransitionEnd > 5 && !this.isInTransition && this.currentRoadLevel < this.roadLevels.List.Count - 1 && this.PointCount > this.roadLevels.List.ElementAt(currentRoadLevel + 1).PointToChange)
+        if (this.spawnedAfterTransitionEnd > 5 && !this.isInTransition && this.currentRoadLevel < this.roadLevels.List.Count - 1 && this.PointCount > this.roadLevels.List.ElementAt(currentRoadLevel + 1).PointToChange)
         {
             this.spawnedAfterTransitionEnd = 0;
             this.isInTransition = true;
@@ -430,7 +425,7 @@ public class RoadFactory : MonoSingleton<RoadFactory>
         {
             this.isScaleDecreased = true;
         }
-        road.OnCarEntered = (UnityEngine.Events.UnityAction<RoadObject, Car>)Delegate.Combine(road.OnCarEntered, new UnityEngine.Events.UnityAction<RoadObject, Car>(this.CarEntered));
+        road.OnCarEntered += this.CarEntered;
         this.lastRoad = road.GetEndPoint();
         this.activeRoads.Add(road);
         this.SpawnedRoadCount++;
@@ -452,11 +447,6 @@ public class RoadFactory : MonoSingleton<RoadFactory>
             car.TransitionStart(road);
 
             this.levelUIHandler.TransitionStart();
-            RoadLevelDetails roadLevelDetails = this.roadLevels.List.ElementAt(this.currentRoadLevel);
-            if (this.roadLevels.List.Count > this.currentRoadLevel + 1)
-            {
-                RoadLevelDetails roadLevelDetails2 = this.roadLevels.List.ElementAt(this.currentRoadLevel + 1);
-            }
         }
         else if (road.IsLevelChangerMid)
         {
@@ -494,22 +484,22 @@ public class RoadFactory : MonoSingleton<RoadFactory>
                 
             }
         }
-        road.OnCarEntered = (UnityEngine.Events.UnityAction<RoadObject, Car>)Delegate.Remove(road.OnCarEntered, new UnityEngine.Events.UnityAction<RoadObject, Car>(this.CarEntered));
+        road.OnCarEntered -= this.CarEntered;
     }
 
     public void UpdateActivePin()
     {
-        int num = this.activeRoads.IndexOf(this.LastEnteredRoad);
-        int num2 = this.activeRoads.IndexOf(this.lastActivePinRoad);
-        if (num2 < num)
+        int lastEnteredIndex = this.activeRoads.IndexOf(this.LastEnteredRoad);
+        int activePinIndex = this.activeRoads.IndexOf(this.lastActivePinRoad);
+        if (activePinIndex < lastEnteredIndex)
         {
             this.currentCar.PinChanged();
-            if (num2 > -1)
+            if (activePinIndex > -1)
             {
                 this.lastActivePinRoad.DeactivatePin();
                 this.lastActivePinRoad = null;
             }
-            for (int i = num; i < Mathf.Min(num + 2, this.activeRoads.Count); i++)
+            for (int i = lastEnteredIndex; i < Mathf.Min(lastEnteredIndex + 2, this.activeRoads.Count); i++)
             {
                 RoadObject roadObject = this.activeRoads.ElementAt(i);
                 if (roadObject.Pin != null)
@@ -543,8 +533,8 @@ public class RoadFactory : MonoSingleton<RoadFactory>
     public RoadObject GetNextStraightRoad()
     {
         RoadObject result = this.LastEnteredRoad;
-        int num = this.activeRoads.IndexOf(this.LastEnteredRoad);
-        for (int i = num; i < this.activeRoads.Count; i++)
+        int lastEnteredIndex = this.activeRoads.IndexOf(this.LastEnteredRoad);
+        for (int i = lastEnteredIndex; i < this.activeRoads.Count; i++)
         {
             RoadObject roadObject = this.activeRoads[i];
             if (roadObject != null && roadObject.GetRoadType() == RoadTypes.Straight)
@@ -561,7 +551,7 @@ public class RoadFactory : MonoSingleton<RoadFactory>
         foreach (RoadObject roadObject in this.activeRoads)
         {
             roadObject.Deactivate();
-            roadObject.OnCarEntered = (UnityEngine.Events.UnityAction<RoadObject, Car>)Delegate.Remove(roadObject.OnCarEntered, new UnityEngine.Events.UnityAction<RoadObject, Car>(this.CarEntered));
+            roadObject.OnCarEntered -= this.CarEntered;
         }
         this.activeRoads.Clear();
     }
