@@ -47,7 +47,7 @@ public class Car : GarnoNo.RGMonoBehaviour
     private RoadObject currentRoad;
     private float additionalVelocity = 1;
     private float additionalTurn = 1;
-    private float gameMultiplayer = 1;
+    private float gameMultiplier = 1;
 
     public Color CurrentTrailColor;
     [SerializeField]
@@ -111,7 +111,7 @@ public class Car : GarnoNo.RGMonoBehaviour
                 var currentFrameDirection = 180 * inverse + diff;
 
                 var roadRot = Mathf.Round(currentRoadTransform.localRotation.eulerAngles.z);
-                var dif = false;
+                var canTurn = false;
 
                 if (currentRoadTransform.localScale.x < 0)
                 {
@@ -119,7 +119,7 @@ public class Car : GarnoNo.RGMonoBehaviour
                     {
                         diff = System.Math.Abs(diff);
                     }
-                    dif = diff > roadRot - 180 && diff < roadRot;
+                    canTurn = diff > roadRot - 180 && diff < roadRot;
                 }
                 else
                 {
@@ -127,9 +127,9 @@ public class Car : GarnoNo.RGMonoBehaviour
                     {
                         roadRot = roadRot - 360;
                     }
-                    dif = currentFrameDirection <= roadRot && currentFrameDirection >= roadRot - 180;
+                    canTurn = currentFrameDirection <= roadRot && currentFrameDirection >= roadRot - 180;
                 }
-                if (dif)
+                if (canTurn)
                 {
                     if (GarnoNo.MonoSingleton<GameManager>.Instance.IsFeverMode)
                     {
@@ -140,10 +140,10 @@ public class Car : GarnoNo.RGMonoBehaviour
                     }
                     else
                     {
-                        var emission2 = smokeParticle.emission;
-                        emission2.rateOverDistance = 2.5f;
-                        emission2 = perfectSmokeParticle.emission;
-                        emission2.rateOverDistance = 0;
+                        var emission = smokeParticle.emission;
+                        emission.rateOverDistance = 2.5f;
+                        emission = perfectSmokeParticle.emission;
+                        emission.rateOverDistance = 0;
                     }
                     StartDriftTrails();
 
@@ -286,7 +286,7 @@ public class Car : GarnoNo.RGMonoBehaviour
         driftCorrectionDirection = endPoint.up.xy();
         Matrix4x4 rotMatrix = default(Matrix4x4);
         rotMatrix.SetTRS(Vector3.zero, transform.rotation, Vector3.one);
-        force = (Vector2)(rotMatrix * force);
+        force = rotMatrix * force;
         rigidbody2d.velocity += force;
     }
 
@@ -357,15 +357,15 @@ public class Car : GarnoNo.RGMonoBehaviour
                 steeringVector = (rotMatrix * Vector3.up);
             }
 
-            float distanceToGorilla = pin != null ? (pin.transform.position - transform.position).xy().magnitude : 0;
-            float distanceModifier = Mathf.InverseLerp(1.5f, 4.5f, distanceToGorilla);
+            float distanceToPin = pin != null ? (pin.transform.position - transform.position).xy().magnitude : 0;
+            float distanceModifier = Mathf.InverseLerp(1.5f, 4.5f, distanceToPin);
             float resultSpeed = Mathf.Lerp(1f, 1.5f, distanceModifier);
 
-            rigidbody2d.velocity = Vector2.Lerp(rigidbody2d.velocity, steeringVector * defaultVelocity * gameMultiplayer * resultSpeed, Time.fixedDeltaTime * turnValue);
+            rigidbody2d.velocity = Vector2.Lerp(rigidbody2d.velocity, steeringVector * defaultVelocity * gameMultiplier * resultSpeed, Time.fixedDeltaTime * turnValue);
         }
         else
         {
-            rigidbody2d.velocity = Vector2.Lerp(rigidbody2d.velocity, transform.up * defaultVelocity * gameMultiplayer, Time.fixedDeltaTime * turnValue);
+            rigidbody2d.velocity = Vector2.Lerp(rigidbody2d.velocity, transform.up * defaultVelocity * gameMultiplier, Time.fixedDeltaTime * turnValue);
         }
     }
 
@@ -407,7 +407,7 @@ public class Car : GarnoNo.RGMonoBehaviour
             GarnoNo.MonoSingleton<MissionsManager>.Instance.EventReport(MissionsType.Score, 1);
             GarnoNo.MonoSingleton<GameManager>.Instance.Score = text.Index;
             float difficulty = GarnoNo.MonoSingleton<GameManager>.Instance.GlobalDifficulty;
-            gameMultiplayer = Mathf.Lerp(1f, 1.4f, difficulty);
+            gameMultiplier = Mathf.Lerp(1f, 1.4f, difficulty);
 
             if (pointCollider.IsSortChanger)
             {

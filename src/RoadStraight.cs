@@ -43,19 +43,19 @@ public class RoadStraight : RoadObject
         line.gameObject.SetActive(true);
         line.transform.rotation = this.transform.rotation;
         line.transform.position = this.transform.position;
-        line.transform.position += line.transform.up.normalized *(float)UnityEngine.Random.Range(0,425)/100f;
+        line.transform.position += line.transform.up.normalized *UnityEngine.Random.Range(0,425)/100f;
     }
 
     public override void ShowRubies(int count)
     {
 
-        float num = 0.65f;
+        float spacing = 0.65f;
         float rightPointer = 0f;
-        float downPointer = 0.45f + (350f - (float)(count - 1) * num * 100f) / 200;
+        float downPointer = 0.45f + (350f - (count - 1) * spacing * 100f) / 200;
         for (int i = 0; i < count; i++)
         {
-            float num2 = downPointer + (float)i * num;
-            base.SpawnRuby(new Vector3(rightPointer, num2, 0f));
+            float y = downPointer + i * spacing;
+            base.SpawnRuby(new Vector3(rightPointer, y, 0f));
         }
     }
 

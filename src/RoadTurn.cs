@@ -41,19 +41,19 @@ public class RoadTurn : RoadObject
         line.gameObject.SetActive(true);
         line.transform.rotation = this.transform.rotation;
         line.transform.position = this.transform.position;
-        line.transform.RotateAround(GetPivotPoint().position, Vector3.forward, (float)(35 * ((!(this.transform.localScale.x < 0f)) ? -1 : 1)));
+        line.transform.RotateAround(GetPivotPoint().position, Vector3.forward, 35 * ((!(this.transform.localScale.x < 0f)) ? -1 : 1));
     }
 
     public override void ShowRubies(int count)
     {
         float stepAnlge = 10f;
         float stepPoint = 4.575f;
-        float angle = Mathf.Max(UnityEngine.Random.Range((float)(count - 1) * stepAnlge, 80f), 5f);
+        float angle = Mathf.Max(UnityEngine.Random.Range((count - 1) * stepAnlge, 80f), 5f);
         for (int i = 0; i < count; i++)
         {
-            float num = 4.575f - stepPoint * Mathf.Sin(0.017453292f * angle);
-            float num2 = stepPoint * Mathf.Cos(0.017453292f * angle);
-            base.SpawnRuby(new Vector3(num, num2, 0f));
+            float x = 4.575f - stepPoint * Mathf.Sin(Mathf.Deg2Rad * angle);
+            float y = stepPoint * Mathf.Cos(Mathf.Deg2Rad * angle);
+            base.SpawnRuby(new Vector3(x, y, 0f));
             angle += -stepAnlge;
         }
     }
