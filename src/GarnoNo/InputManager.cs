@@ -100,8 +100,7 @@ namespace GarnoNo
         {
             get
             {
-                Vector2 v2 = MonoSingleton<InputManager>.Instance.TouchPosReading;
-                return v2;
+                return MonoSingleton<InputManager>.Instance.TouchPosReading;
             }
         }
 

@@ -47,8 +47,8 @@ namespace GarnoNo
 			// Pooled objects are recalled before the outgoing scene is unloaded.
 			ObjectPooler.CallAllPooledObjects();
 
-			string pScene = MonoSingleton<LoadingManager>.Instance.PreviousScene;
-			SceneManager.UnloadSceneAsync(pScene);
+			string previousScene = MonoSingleton<LoadingManager>.Instance.PreviousScene;
+			SceneManager.UnloadSceneAsync(previousScene);
 			SceneManager.LoadScene(name, LoadSceneMode.Additive);
 
             MonoSingleton<LoadingManager>.Instance.PreviousScene = name;

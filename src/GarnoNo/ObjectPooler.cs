@@ -85,21 +85,21 @@ namespace GarnoNo
 		{
 			// The lookup is by T's full name, so T must be the exact PoolableObject subclass the
 			// prefab was keyed under.
-			var poo = GetPooledObject(typeof(T).FullName);
+			var pooledObject = GetPooledObject(typeof(T).FullName);
 			
-			var compType = poo != null ? poo.GetComponent<T>() : null;
-			if (compType == null)
+			var component = pooledObject != null ? pooledObject.GetComponent<T>() : null;
+			if (component == null)
 			{
 				Debug.LogError("Component: " + typeof(T) + " does not exist in PooledObject.");
-				if (poo != null)
+				if (pooledObject != null)
 				{
 					// This hands the object straight back to the pool rather than leaving it
 					// claimed with no caller.
-					poo.Deactivate();
+					pooledObject.Deactivate();
 				}
 			}
 			
-			return compType;
+			return component;
 		}
 
 		List<PoolableObject> GetList(string type)

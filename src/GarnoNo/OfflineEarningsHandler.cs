@@ -24,9 +24,9 @@ namespace GarnoNo
                 {
                     string time = PlayerPrefs.GetString(TimestampKey, DateTime.UtcNow.ToFileTimeUtc().ToString());
 
-                    long temp = Convert.ToInt64(time);
+                    long fileTime = Convert.ToInt64(time);
                     isTimestampLoaded = true;
-                    timestamp = DateTime.FromFileTimeUtc(temp);
+                    timestamp = DateTime.FromFileTimeUtc(fileTime);
                 }
                 return timestamp;
             }

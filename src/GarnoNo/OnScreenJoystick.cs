@@ -78,9 +78,8 @@ public class OnScreenJoystick:MonoBehaviour
 		}
 
 		Image img = GetComponent<Image>();
-		bool e = IsJoystickActive ? true : false;
-		JoystickHead.enabled = e;
-		img.enabled = e;
+		JoystickHead.enabled = IsJoystickActive;
+		img.enabled = IsJoystickActive;
 
 	}
 

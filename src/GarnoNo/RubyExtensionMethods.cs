@@ -461,7 +461,7 @@ namespace GarnoNo
             byte b = Convert.ToByte((colorCode & 0x0000FF00) >> 8);
             byte a = Convert.ToByte((colorCode & 0x000000FF));
 
-            return (Color)new Color32(r, g, b, a);
+            return new Color32(r, g, b, a);
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace GarnoNo.Economy
             }
 
             // The result is floored at the level: a formula value of 2 at level 5 returns 5.
-            result = (ulong) (result >= (ulong) level  ? (long)result : level);
+            result = result >= (ulong) level ? result : (ulong) level;
 
             return result;
         }

@@ -249,9 +249,9 @@ namespace GarnoNo.RubyFlow
         /// </summary>
         public void SetLayerSettings(int layerID, int orderlayer)
         {
-            var particle = particleSystem.GetComponent<ParticleSystemRenderer>();
-            particle.sortingLayerID = layerID;
-            particle.sortingOrder = orderlayer;
+            var particleRenderer = particleSystem.GetComponent<ParticleSystemRenderer>();
+            particleRenderer.sortingLayerID = layerID;
+            particleRenderer.sortingOrder = orderlayer;
         }
     }
 
