@@ -17,24 +17,21 @@ public class DailyRewardsPopup : PopupBase {
 		this.claimButton.transform.localScale = Vector3.zero;
 		// Re-enabled here because the closing path disables it.
 		this.claimButton.interactable = true;
-		using ( List<DailyRewardButton>.Enumerator enumerator = this.buttons.GetEnumerator() ) {
-			while ( enumerator.MoveNext() ) {
-				DailyRewardButton dailyRewardButton = enumerator.Current;
-				// Stopping old tweens lets a reopened popup replay from zero scale.
-				iTween.Stop( dailyRewardButton.gameObject );
-				dailyRewardButton.transform.localScale = Vector3.zero;
-				iTween.ScaleTo( dailyRewardButton.gameObject, iTween.Hash( new object[] {
-					"scale",
-					Vector3.one,
-					"time",
-					0.25f,
-					"delay",
-					delay,
-					"easetype",
-					iTween.EaseType.easeOutBack
-				}) );
-				delay += delayStep;
-			}
+		foreach ( DailyRewardButton dailyRewardButton in this.buttons ) {
+			// Stopping old tweens lets a reopened popup replay from zero scale.
+			iTween.Stop( dailyRewardButton.gameObject );
+			dailyRewardButton.transform.localScale = Vector3.zero;
+			iTween.ScaleTo( dailyRewardButton.gameObject, iTween.Hash( new object[] {
+				"scale",
+				Vector3.one,
+				"time",
+				0.25f,
+				"delay",
+				delay,
+				"easetype",
+				iTween.EaseType.easeOutBack
+			}) );
+			delay += delayStep;
 		}
 		delay += delayStep * 2f;
 		iTween.ScaleTo( this.claimButton.gameObject, iTween.Hash( new object[] {

@@ -144,8 +144,8 @@ public class GameManager : MonoSingleton<GameManager>
 
 	public void CheckVIPCarIsAvailable()
 	{
-		var v = CarUserDataManager.Instance.carDetails.List.Where(p => p.Id == CarUserDataManager.Instance.SelectedCarId).FirstOrDefault();
-		if (v.UnlockType == CarUnlockType.VIP)
+		var selected = CarUserDataManager.Instance.carDetails.List.Where(p => p.Id == CarUserDataManager.Instance.SelectedCarId).FirstOrDefault();
+		if (selected.UnlockType == CarUnlockType.VIP)
 		{
 			if (!PurchaseManager.Instance.IsSubActive && !PurchaseManager.Instance.HasSubscriptionCharged)
 			{
@@ -283,14 +283,14 @@ public class GameManager : MonoSingleton<GameManager>
 		if (IsContinueUsed || Score < GameSettings.MinimumScoreForContinue || !AdsManager.Instance.CanShowRewarded())
 		{
 			endGamePanel.gameObject.SetActive(true);
-			StartCoroutine(endGamePanel.ShowEndRoutine((int) score, (int) RGUserDataManager.Instance.HighScore,
+			StartCoroutine(endGamePanel.ShowEndRoutine(score, (int) RGUserDataManager.Instance.HighScore,
 				isNewHighscore, false));
 		}
 		else
 		{
 			IsContinueUsed = true;
 			endGamePanel.gameObject.SetActive(true);
-			StartCoroutine(endGamePanel.ShowEndRoutine((int) score, (int) RGUserDataManager.Instance.HighScore,
+			StartCoroutine(endGamePanel.ShowEndRoutine(score, (int) RGUserDataManager.Instance.HighScore,
 				isNewHighscore, true));
 		}
 	}

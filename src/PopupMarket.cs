@@ -18,9 +18,9 @@ public class PopupMarket : PopupBase
         {
             if (!isTimestampLoaded)
             {
-                long temp = Convert.ToInt64(PlayerPrefs.GetString(TimestampKey, DateTime.UtcNow.ToFileTimeUtc().ToString()));
+                long fileTime = Convert.ToInt64(PlayerPrefs.GetString(TimestampKey, DateTime.UtcNow.ToFileTimeUtc().ToString()));
                 isTimestampLoaded = true;
-                _timestamp = DateTime.FromFileTimeUtc(temp);
+                _timestamp = DateTime.FromFileTimeUtc(fileTime);
             }
 
             return _timestamp;

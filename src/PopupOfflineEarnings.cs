@@ -100,9 +100,9 @@ public class PopupOfflineEarnings : PopupBase
         int iterateTo = UnityEngine.Random.Range(40, 50);
         for (int i = 0; i < iterateTo; i++)
         {
-            UIRubyPiece temp = MonoSingleton<ObjectPooler>.Instance.GetPooledObject<UIRubyPiece>();
-            temp.transform.SetParent(transform.parent);
-            temp.StartAnimation();
+            UIRubyPiece rubyPiece = MonoSingleton<ObjectPooler>.Instance.GetPooledObject<UIRubyPiece>();
+            rubyPiece.transform.SetParent(transform.parent);
+            rubyPiece.StartAnimation();
         }
     }
 

@@ -73,8 +73,7 @@ public class TopPanel : RGMonoBehaviour {
     public void UpdateCurrentPointUI(float duration = .3f) {
         float multi = Mathf.Min((currentPoint - startPoint)*1f / (destinationPoint - startPoint), 1f);
 
-        float difference = barWidth * multi;
-        float newWidth = difference;
+        float newWidth = barWidth * multi;
         AnimateBar(new Vector2(newWidth, barRect.sizeDelta.y), duration);
         currentPointText.text = string.Format("{0}", CurrentPoint);
 
