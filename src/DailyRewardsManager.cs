@@ -26,10 +26,10 @@ public class DailyRewardsManager : MonoSingleton<DailyRewardsManager>
             {
                 string timestampString = PlayerPrefs.GetString(DailyRewardsManager.TimestampKey, DateTime.UtcNow.ToFileTimeUtc().ToString());
 
-                long dataBinary = Convert.ToInt64(timestampString);
+                long fileTime = Convert.ToInt64(timestampString);
 
                 isTimestampLoaded = true;
-                timestamp = DateTime.FromFileTimeUtc(dataBinary);
+                timestamp = DateTime.FromFileTimeUtc(fileTime);
             }
 
             return timestamp;
